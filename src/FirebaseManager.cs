@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Firebase;
+using UnityEngine;
+using Firebase.RemoteConfig;
+using GarnoNo;
+
+/// <summary>
+/// Controls Firebase and Remote Config
+/// </summary>
+public class FirebaseManager : MonoSingleton<FirebaseManager>
+{
+    private const int kMaxLogSize = 16382;
+
+    protected bool isFirebaseInitialized = false;
+
+    private string logText = String.Empty;
+
+    // Checks that the required dependencies to use Firebase are available,
+    // and fixes them if possible.
+    public void StartFirebase()
+    {
+        // The continuation runs on a thread-pool thread, not Unity's main thread.
+        Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+        {
+            // Result rethrows if the dependency task faulted, so the error branch below is never
+            // reached in that case.
+            var dependencyStatus = task.Result;
+            if (dependencyStatus == Firebase.DependencyStatus.Available)
+            {
+                SetDefaults();
+                FetchDataAsync();
+            }
+            else
+            {
+                Debug.LogError(String.Format(
+               "Could not resolve all Firebase dependencies: {0}", dependencyStatus));
+                // Firebase Unity SDK is not safe to use here.
+            }
+        });
+    }
+
+    public Task FetchDataAsync()
+    {
+        // FetchAsync only fetches new data if the current data is older than the provided
+        // timespan.  Otherwise it assumes the data is "recent enough", and does nothing.
+        // Here the timespan is set to 3 hours.
+        Task fetchTask =
+        FirebaseRemoteConfig.FetchAsync(TimeSpan.FromHours(3));
+
+        // Activation waits for the fetch task to finish, so new values apply from the next
+        // GetValue.
+        return fetchTask.ContinueWith(FetchComplete);
+    }
+
+    public void SetDefaults()
+    {
+        Dictionary<string, object> defaults = new Dictionary<string, object>();
+
+        // These are the values that are used if we haven't fetched data from the
+        // server
+        // yet, or if we ask for values that the server doesn't have:
+        defaults.Add("ads_interval", 100);
+        defaults.Add("group_id", 67);
+        defaults.Add("offline_earnings_multiplier", 1d);
+        defaults.Add("offline_earnings_max_seconds", 3000);
+
+        FirebaseRemoteConfig.SetDefaults(defaults);
+
+
+        // Set only after defaults are registered; until then the getters use literal fallbacks
+        // that match these defaults.
+        isFirebaseInitialized = true;
+    }
+
+    private void FetchComplete(Task fetchTask)
+    {
+        // FirebaseRemoteConfig.ActivateFetched() will apply the new values, so
+        // that future calls to GetValue will return the new values
+        FirebaseRemoteConfig.ActivateFetched();
+    }
+
+    public int GetAdsInterval()
+    {
+        // The fallback 100 must stay equal to the "ads_interval" default.
+        long adInter = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("ads_interval").LongValue : 100;
+        // Narrowing to int truncates any remote value outside the int range.
+        return (int)adInter;
+    }
+
+    public int GetOfflineEarningsMaxSeconds()
+    {
+        long offlinRatio;
+
+        offlinRatio = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("offline_earnings_max_seconds").LongValue : 3000;
+        return (int)offlinRatio;
+    }
+
+    public double GetOfflineEarningsMultiplier()
+    {
+        double currencyMultp;
+        currencyMultp = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("offline_earnings_multiplier").DoubleValue : 1;
+
+        return currencyMultp;
+    }
+
+}

@@ -1,0 +1,9 @@
+using GarnoNo;
+
+/// <summary>
+/// Serializable list type for product details.
+/// </summary>
+[System.Serializable]
+public class ReorderableProductList : ReorderableList<IdleProductDetails>
+{
+}
