@@ -4,7 +4,6 @@ using System.Linq;
 using GameAnalyticsSDK;
 using PresageLib;
 using GarnoNo;
-using ToonBlast;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using GarnoNo;
-using GarnoNo.Components;
 using UnityEngine;
 
 /// <summary>

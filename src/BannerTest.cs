@@ -1,6 +1,4 @@
 using GarnoNo;
-using GarnoNo.Components;
-using GarnoNo.Constants;
 using UnityEngine;
 using UnityEngine.UI;
 

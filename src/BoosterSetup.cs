@@ -1,5 +1,4 @@
 using GarnoNo;
-using GarnoNo.Constants;
 using UnityEngine;
 
 /// <summary>

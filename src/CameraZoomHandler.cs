@@ -1,6 +1,5 @@
 using Firebase.RemoteConfig;
 using GarnoNo;
-using GarnoNo.Tweens;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using Firebase.RemoteConfig;
-using GarnoNo.EditorExtentions;
 
 /// <summary>
 /// Keys and flags read from Remote Config; FactoryKey defaults to "factory_2a".

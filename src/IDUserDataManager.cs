@@ -21,6 +21,8 @@ public class IDUserDataManager : RGUserDataManager
     private static readonly string CollectCurrencyKey = "CollectCurrency";
     private static readonly string FirstOfflinePopupShownKey = "FirstOfflinePopupShown";
     public static readonly string FirstDayKey = "FirstDay";
+    public static readonly string CUSTOM_FACTORY = "CustomFactory";
+    public static readonly string BG_COLOR_KEY = "BGColor";
     private static readonly string UnlockedFactoriesKey = "UnlockedFactories";
 
     private static readonly string RubyInstagramKey = "RubyInstagram";

@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GarnoNo;
-using GarnoNo.EventsManager;
 using GarnoNo.Haptic;
-using GarnoNo.SaveSystem.Handler;
-using GarnoNo.Utils.Wrappers.Analytics;
-using GarnoNo.Utils.Wrappers.FacebookAnalytics;
-using GarnoNo.Utils.Wrappers.GameAnalytics;
-using GarnoNo.Utils.Wrappers.RubyLabs;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GarnoNo;
-using GarnoNo.SaveSystem.Handler;
 using UnityEngine;
 
 /// <summary>

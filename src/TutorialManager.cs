@@ -360,11 +360,11 @@ public class TutorialManager : GarnoNo.MonoSingleton<TutorialManager>
         // Every upgrade is locked, then only the first is reopened. The list must be non-empty.
         foreach(MachineUpgradeItem upgradeButton in upgradeButtons)
         {
-            upgradeButton.GetComponent<Animator>().SetInteger("State", (int)MachineUpgradeItem.MachineUpgradeStates.Locked);
+            upgradeButton.GetComponent<Animator>().SetInteger("State", (int)MachineUpgradeState.NotEnoughCurrency);
             upgradeButton.UpgradeButton.interactable = false;
         }
 
-        upgradeButtons[0].GetComponent<Animator>().SetInteger("State", (int)MachineUpgradeItem.MachineUpgradeStates.Purchasable);
+        upgradeButtons[0].GetComponent<Animator>().SetInteger("State", (int)MachineUpgradeState.Available);
         upgradeButtons[0].UpgradeButton.interactable = true;
         upgradeButtons[0].SetTextAsFREE();
 

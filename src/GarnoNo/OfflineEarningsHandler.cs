@@ -1,6 +1,5 @@
 using System;
 using GarnoNo.Popup;
-using GarnoNo.Popup.Idle;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,0 +1,9 @@
+namespace GarnoNo.Haptic
+{
+    public enum HapticTypes
+    {
+        Selection,
+        LightImpact,
+        MediumImpact
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+
+namespace GarnoNo
+{
+    /// <summary>
+    /// Inspector hint for a ReorderableList field: element name and whether elements may be added,
+    /// removed and dragged. No effect at run time.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class ReorderableAttribute : PropertyAttribute
+    {
+        public readonly string ElementName;
+        public readonly bool Add;
+        public readonly bool Remove;
+        public readonly bool Draggable;
+
+        public ReorderableAttribute(string elementName, bool add, bool remove, bool draggable)
+        {
+            ElementName = elementName;
+            Add = add;
+            Remove = remove;
+            Draggable = draggable;
+        }
+    }
+}

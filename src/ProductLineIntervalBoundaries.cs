@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public struct ProductLineIntervalBoundaries
+{
+    public float min;
+    public float max;
+}
