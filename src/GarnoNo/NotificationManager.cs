@@ -12,11 +12,6 @@ namespace GarnoNo
     {
         private static readonly List<string> scheduled = new List<string>();
 
-        /// <summary>
-        /// Each entry reads "fire time (UTC): message".
-        /// </summary>
-        public static IReadOnlyList<string> Scheduled => scheduled;
-
         public static void ScheduleNotification(string message, DateTime fireTimeUtc)
         {
             string entry = fireTimeUtc.ToString("yyyy-MM-dd HH:mm") + " UTC: " + message;

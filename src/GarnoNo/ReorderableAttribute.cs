@@ -10,17 +10,8 @@ namespace GarnoNo
     [AttributeUsage(AttributeTargets.Field)]
     public class ReorderableAttribute : PropertyAttribute
     {
-        public readonly string ElementName;
-        public readonly bool Add;
-        public readonly bool Remove;
-        public readonly bool Draggable;
-
         public ReorderableAttribute(string elementName, bool add, bool remove, bool draggable)
         {
-            ElementName = elementName;
-            Add = add;
-            Remove = remove;
-            Draggable = draggable;
         }
     }
 }

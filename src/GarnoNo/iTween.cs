@@ -228,11 +228,7 @@ namespace GarnoNo
             }
             object explicitTarget = args[key + "target"];
             GameObject target = explicitTarget == null ? gameObject : explicitTarget as GameObject;
-            if (target != null && arg == null)
-            {
-                target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
-            }
-            else if (target != null)
+            if (target != null)
             {
                 target.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
             }

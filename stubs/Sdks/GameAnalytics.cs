@@ -27,14 +27,11 @@ namespace GameAnalyticsSDK
     {
         private static readonly List<string> events = new List<string>();
 
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>Every event reported so far, in order, as printed (without the "GameAnalytics: " prefix).</summary>
         public static IReadOnlyList<string> Events => events;
 
         public static void Initialize()
         {
-            IsInitialized = true;
             Debug.Log("GameAnalytics: initialised");
         }
 

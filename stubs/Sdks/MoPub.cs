@@ -65,9 +65,6 @@ public class MoPubAndroid : MoPubBase
     private static readonly HashSet<string> loadedRewardedVideos = new HashSet<string>();
     private static readonly HashSet<string> banners = new HashSet<string>();
 
-    /// <summary>The ad units whose banner is on screen.</summary>
-    public static IReadOnlyCollection<string> Banners => banners;
-
     public static class PartnerApi
     {
         public static void GrantConsent()

@@ -181,8 +181,6 @@ namespace UnityEngine.Purchasing
             products = definitions.Select(definition => new Product(definition)).ToArray();
         }
 
-        public Product[] all => products;
-
         public Product WithID(string id)
         {
             return products.FirstOrDefault(product => product.definition.id == id);
