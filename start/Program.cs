@@ -5,9 +5,8 @@ public static class Program
 {
     public static void Main()
     {
-        // The main scene is not built yet: until it is, "MainScene" loads empty.
-        Player.Register("MainScene", () => { });
-        Player.Load("MainScene");
+        Player.Register(MainScene.Name, MainScene.Build);
+        Player.Load(MainScene.Name);
         Player.Run(Console.In, Console.Out);
     }
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public partial class MainScene
+{
+    private void BuildInterface()
+    {
+    }
+}

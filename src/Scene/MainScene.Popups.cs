@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public partial class MainScene
+{
+    private void BuildPopups()
+    {
+    }
+
+    private void BuildTutorial()
+    {
+    }
+}
