@@ -204,7 +204,10 @@ public class Factory : MonoBehaviour
            RubyHapticManager.Haptic(HapticTypes.LightImpact);
         }
         
-        productionLine.LineStuckCount--;
+        if (!product.CanMove)
+        {
+            productionLine.LineStuckCount--;
+        }
         var productData = product.GetProductDetails();
         var productSetup = product.ProductDetail;
         Vector3 productPos = product.transform.position;

@@ -232,7 +232,7 @@ public class MachineUpgradeItem : MarketItem
         SoundManager.PlaySound(AudioTypes.MachineUpgrade);
         MonoSingleton<ReviewNagManager>.Instance.CheckReviewRequest();
 
-        if (OnUpgrade != null)
+        if (OnUpgrade != null && DetermineState() == MachineUpgradeState.Available)
         {
             OnUpgrade.Invoke(this);
         }

@@ -433,13 +433,13 @@ public class ProductItem : MarketItem
             }
         }
 
-        // State comes from the last UpdateState: an owned, affordable item upgrades; every other
-        // state goes to the purchase handler.
+        // State comes from the last UpdateState: an owned, affordable item upgrades; only an item
+        // not bought yet goes to the purchase handler.
         if (state == ProductMarketState.Available)
         {
             OnUpgrade?.Invoke(this);
         }
-        else
+        else if (Details.CurrentLevel == -1)
         {
             OnPurchase?.Invoke(this);
         }

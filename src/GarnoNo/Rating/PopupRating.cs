@@ -15,5 +15,10 @@ namespace GarnoNo.Rating
             Application.OpenURL(StoreUrl);
             Close();
         }
+
+        public void OnCloseButtonTap()
+        {
+            Close();
+        }
     }
 }
