@@ -144,5 +144,6 @@ public class PopupSettings : PopupBase
         }
         
         IDUserDataManager.Instance.Currency += 200;
+        IDUserDataManager.Instance.VisibleCurrency += 200;
     }
 }

@@ -163,7 +163,6 @@ public class TutorialManager : GarnoNo.MonoSingleton<TutorialManager>
     {
         if(TutorialOnProgress)
         {
-            operatorIcon.SetActive(false);
             bonusButton.SetActive(false);
             settingsButton.SetActive(false);
 
@@ -179,6 +178,7 @@ public class TutorialManager : GarnoNo.MonoSingleton<TutorialManager>
             }
             if(CurrentTutorialStep <= TutorialStep.HireOperator)
             {
+                operatorIcon.SetActive(false);
                 operatorsTabButton.gameObject.SetActive(false);
             }
             if(CurrentTutorialStep <= TutorialStep.Frenzy)
@@ -354,6 +354,7 @@ public class TutorialManager : GarnoNo.MonoSingleton<TutorialManager>
         double upgradeCost = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, 0).GetCurrentPrice();
 
         IDUserDataManager.Instance.Currency += upgradeCost;
+        IDUserDataManager.Instance.VisibleCurrency += upgradeCost;
 
         List<MachineUpgradeItem> upgradeButtons = machineMarket.machineUpgradeButtons;
 

@@ -171,6 +171,8 @@ public partial class MainScene
         Set(card, "evolvePopup", evolvePopupTemplate);
 
         var star = Ui<Image>("Star", null).gameObject.AddComponent<ProductStar>();
+        Set(star, "starFillSprite", new Sprite { name = "StarFill" });
+        Set(star, "starEmptySprite", new Sprite { name = "StarEmpty" });
         Template(star);
         var progression = Ui<ProductProgressionController>("Progression", card.transform);
         Set(progression, "starTemplate", star);

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using System.Reflection;
 using GarnoNo;
 using GarnoNo.Popup;
 using GarnoNo.Rating;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public partial class MainScene
@@ -59,10 +59,7 @@ public partial class MainScene
         Set(popup, "popupTemplate", additionalMultiplierPopupTemplate);
         Set(popup, "currentCurrencyText", Text("CollectPopupAmount", content));
         Set(popup, "rubyPosition", Ui<Image>("RubyPosition", content));
-        Set(popup, "collectButton", Button("CollectPopupButton", content, popup.OnCollectButtonTap));
-        Set(popup, "collectDoubleButton", Button("CollectPopupX2Button", content, popup.OnMultipliedCollectButtonTap));
-        Set(popup, "tripleCollectButton", Button("CollectPopupX3Button", content, popup.OnMultipliedCollectButtonTap));
-        Set(popup, "quadrupleCollectButton", Button("CollectPopupX4Button", content, popup.OnMultipliedCollectButtonTap));
+        Set(popup, "collectButton", MakeCollectButtons(popup, content, "CollectPopup", popup.OnCollectButtonTap, popup.OnMultipliedCollectButtonTap));
         return Template(popup);
     }
 
@@ -74,10 +71,7 @@ public partial class MainScene
         Set(popup, "levelText", Text("LevelUpPopupLevel", content));
         Set(popup, "levelBonusAmountText", Text("LevelUpPopupAmount", content));
         Set(popup, "rubyPosition", Ui<Image>("RubyPosition", content));
-        Set(popup, "collectButton", Button("LevelUpPopupButton", content, popup.OnCollectButtonTap));
-        Set(popup, "collectDoubleButton", Button("LevelUpPopupX2Button", content, popup.OnMultipliedCollectButtonTap));
-        Set(popup, "tripleCollectButton", Button("LevelUpPopupX3Button", content, popup.OnMultipliedCollectButtonTap));
-        Set(popup, "quadrupleCollectButton", Button("LevelUpPopupX4Button", content, popup.OnMultipliedCollectButtonTap));
+        Set(popup, "collectButton", MakeCollectButtons(popup, content, "LevelUpPopup", popup.OnCollectButtonTap, popup.OnMultipliedCollectButtonTap));
         return Template(popup);
     }
 
@@ -96,11 +90,20 @@ public partial class MainScene
         Set(popup, "bonusAmountText", Text("BonusPopupAmount", content));
         Set(popup, "bottomText", Text("BonusPopupBottomText", content));
         Set(popup, "rubyPosition", Ui<Image>("RubyPosition", content));
-        Button("BonusPopupButton", content, popup.OnCollectButtonTap);
-        Set(popup, "collectDoubleButton", Button("BonusPopupX2Button", content, popup.OnMultipliedCollectButtonTap));
-        Set(popup, "tripleCollectButton", Button("BonusPopupX3Button", content, popup.OnMultipliedCollectButtonTap));
-        Set(popup, "quadrupleCollectButton", Button("BonusPopupX4Button", content, popup.OnMultipliedCollectButtonTap));
+        MakeCollectButtons(popup, content, "BonusPopup", popup.OnCollectButtonTap, popup.OnMultipliedCollectButtonTap);
         return Template(popup);
+    }
+
+    /// <summary>
+    /// The plain collect button and the double, triple and quadruple ones, which pay after a video.
+    /// </summary>
+    private static Button MakeCollectButtons(PopupBase popup, Transform content, string prefix, UnityAction collect, UnityAction multiplied)
+    {
+        Button plain = Button(prefix + "Button", content, collect);
+        Set(popup, "collectDoubleButton", Button(prefix + "X2Button", content, multiplied));
+        Set(popup, "tripleCollectButton", Button(prefix + "X3Button", content, multiplied));
+        Set(popup, "quadrupleCollectButton", Button(prefix + "X4Button", content, multiplied));
+        return plain;
     }
 
     private PopupOfflineEarnings MakeOfflineEarningsPopup()
@@ -192,7 +195,7 @@ public partial class MainScene
         RectTransform root = Ui("Tutorial", canvas);
         var tutorial = root.gameObject.AddComponent<TutorialManager>();
         Set(tutorial, "operatorIcon", operatorIcon);
-        Set(tutorial, "bonusButton", ReadSerialized<Button>(bonusManager, "bonusButton").gameObject);
+        Set(tutorial, "bonusButton", bonusManager.gameObject);
         Set(tutorial, "floorIndicators", floorIndicatorParent.gameObject);
         Set(tutorial, "zoomOutButton", zoomButton.gameObject);
         Set(tutorial, "settingsButton", settingsButton);
@@ -203,8 +206,8 @@ public partial class MainScene
         Set(tutorial, "upperFloorTutorialVisual", notificationPanel);
         Set(tutorial, "topMenu", topMenu);
         Set(tutorial, "bonusManager", bonusManager);
-        Set(tutorial, "machine", ReadSerialized<MachineMoving>(factories[0], "machine"));
-        Set(tutorial, "productsContainer", ReadSerialized<ProductFactory>(factories[0], "productionFactory").transform);
+        Set(tutorial, "machine", factories[0].GetComponentInChildren<MachineMoving>(true));
+        Set(tutorial, "productsContainer", factories[0].GetComponentInChildren<ProductFactory>(true).transform);
         Set(tutorial, "machineMarket", machineMarket);
         Set(tutorial, "boosterMarket", boosterMarket);
         Set(tutorial, "firstFloorFactory", factories[0]);
@@ -227,11 +230,6 @@ public partial class MainScene
         Set(tutorial, "continueButton", continueButton.gameObject);
 
         MakeDeveloperPanel();
-    }
-
-    private static T ReadSerialized<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
     }
 
     /// <summary>
