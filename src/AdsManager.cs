@@ -175,13 +175,13 @@ public class AdsManager : MonoSingleton<AdsManager>
     }
 
     /// <summary>
-    /// Requests the next interstitial before clearing the loaded flag; the request returns early
+    /// Clears the loaded flag before requesting the next interstitial; the request returns early
     /// only while the flag is still true.
     /// </summary>
     void AdIntersDismissed(string adUnit)
     {
-        RequestInterstitial();
         adUnitToLoadedMapping[adUnit] = false;
+        RequestInterstitial();
     }
 
     public void AdRewardDismissed(string adUnit)

@@ -155,12 +155,13 @@ public class PopupCollect : PopupBase
         if (!IDUserDataManager.Instance)
             return;
 
-        // The collected amount leaves the pool, clamped at zero when it meets or exceeds the
-        // balance, e.g. a 4x payout.
-        if (amount >= IDUserDataManager.Instance.CollectCurrency)
+        // The collected amount leaves the pool, clamped at zero. A multiplied collect takes only the
+        // base captured before the video, so money that lands while it plays stays in the pool.
+        double taken = isDoubleCollect ? collectDoubleCurrencyLocalValue : amount;
+        if (taken >= IDUserDataManager.Instance.CollectCurrency)
             IDUserDataManager.Instance.CollectCurrency = 0;
         else
-            IDUserDataManager.Instance.CollectCurrency -= amount;
+            IDUserDataManager.Instance.CollectCurrency -= taken;
     }
 
     private void OnCollectCurrencyUpdate(double value)
@@ -238,8 +239,7 @@ public class PopupCollect : PopupBase
         isWaiting = false;
         UnregisterListeners();
 
-        // E.g. a captured 200 with the double button pays 400 and removes 400 from the pool,
-        // clamped at zero.
+        // E.g. a captured 200 with the double button pays 400 and removes the 200 from the pool.
         if (isRewardedVideoCompleted)
             CompleteCollect(collectDoubleCurrencyLocalValue * multipliedCollectButtonMultiplier, true);
         else

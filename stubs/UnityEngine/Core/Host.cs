@@ -27,7 +27,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>An empty world at time zero; Load then builds a scene, Reset drops the PlayerPrefs held.</summary>
+        /// <summary>An empty world at time zero; Load then builds a scene, Reset drops the PlayerPrefs held and the volume set.</summary>
         internal static void Reset(string scene)
         {
             World.Unload(true);
@@ -41,6 +41,7 @@ namespace UnityEngine
             else
             {
                 PlayerPrefs.Drop();
+                AudioListener.volume = 1f;
             }
         }
 
