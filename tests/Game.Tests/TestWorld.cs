@@ -23,7 +23,9 @@ internal static class TestWorld
         string path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", path);
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_PATH", null);
+        SetStatic(typeof(Firebase.RemoteConfig.FirebaseRemoteConfig), "current", new System.Collections.Generic.Dictionary<string, string>());
         Player.Reset();
+        SetStatic(typeof(OfflineTimer), "isTimestampLoaded", false);
     }
 
     /// <summary>A new player: no prefs file.</summary>
@@ -70,6 +72,7 @@ internal static class TestWorld
     {
         Player.Quit();
         Player.Reset();
+        SetStatic(typeof(OfflineTimer), "isTimestampLoaded", false);
         Start();
     }
 
@@ -104,6 +107,12 @@ internal static class TestWorld
     {
         new GameObject("Runner").AddComponent<Runner>().Action = action;
         Player.Frame();
+    }
+
+    /// <summary>What a new process forgets: the game's cached offline stamp, a new install's activated remote values.</summary>
+    private static void SetStatic(Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
     }
 
     public static void Set(object target, string field, object value)
