@@ -114,21 +114,6 @@ internal static class TestWorld
     {
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
     }
-
-    public static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
 }
 
 internal class Runner : MonoBehaviour
