@@ -48,10 +48,6 @@ public class GameManager : MonoSingleton<GameManager>
     /// </summary>
     private static int Today => (int)(DateTime.Now.Date - DateTime.UnixEpoch).TotalDays;
 
-    private void Awake()
-    {
-    }
-
     private void Start()
     {
         if (!PlayerPrefs.HasKey(IDUserDataManager.FirstDayKey))

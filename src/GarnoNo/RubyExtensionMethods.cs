@@ -26,7 +26,7 @@ namespace GarnoNo
                 suffix++;
             }
 
-            double cut = suffix == 0 ? Math.Floor(value) : Math.Floor(value * 100) / 100;
+            double cut = suffix == 0 ? Math.Floor(value) : Math.Floor(Math.Round(value * 100, 4)) / 100;
             return cut.ToString("0.##", CultureInfo.InvariantCulture) + NumberSuffixes[suffix];
         }
 

@@ -169,7 +169,6 @@ public partial class MainScene
     private PopupRating MakeRatingPopup()
     {
         var popup = NewPopup<PopupRating>("PopupRating", out RectTransform content);
-        popup.StoreUrl = "https://play.google.com/store/apps/details?id=" + Application.identifier;
         Text("Title", content, "ENJOYING THE GAME? RATE US!");
         Button("RatePopupButton", content, popup.OnRateButtonTap);
         Button("RatePopupCloseButton", content, popup.OnCloseButtonTap);

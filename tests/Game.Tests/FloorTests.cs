@@ -65,6 +65,7 @@ public class FloorTests
         Assert.True(MarketUp);
         Assert.Equal("Lvl 1", TestWorld.Text("ProductCard(Clone)/Level"));
         Assert.Equal("+100 $", TestWorld.Text("ProductCard(Clone)/Value"));
+        Assert.Equal("1.15K", TestWorld.Text("ProductCard(Clone)/Price"));
     }
 
     [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 public class PlayTests
 {
-    private static TutorialStep Step => (TutorialStep)PlayerPrefs.GetInt("IdleDestruction.TutorialStep");
+    private static TutorialStep Step => TutorialManager.CurrentTutorialStep;
 
     private static void TapUntilShown(string name)
     {

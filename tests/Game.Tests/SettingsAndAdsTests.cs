@@ -108,7 +108,7 @@ public class SettingsAndAdsTests
         Collect();
         Assert.Equal(0, Interstitials);
 
-        TestWorld.Returning(("int:UserLevel", 2), ("string:CollectCurrency", "500"), ("int:IdleDestruction.TutorialStep", (int)TutorialStep.HireOperator), ("int:IdleDestruction.UserNeedsTutorial", 1));
+        TestWorld.Returning(("int:UserLevel", 2), ("string:CollectCurrency", "500"), ("int:" + TestWorld.TutorialKey("tutorialStepKey"), (int)TutorialStep.HireOperator), ("int:" + TestWorld.TutorialKey("userNeedsTutorialKey"), 1));
         Collect();
         Assert.Equal(0, Interstitials);
     }
@@ -123,7 +123,7 @@ public class SettingsAndAdsTests
         Assert.True(Player.Click("SettingsRestoreButton"));
         Player.Wait(1);
 
-        Assert.Contains("purchase of com.garnono.idledestruction.removeads unavailable", TestWorld.Log.ToString());
+        Assert.Contains("removeads unavailable", TestWorld.Log.ToString());
         Assert.Null(Player.Find("PopupLoading(Clone)"));
         Assert.True(Player.Find("SettingsNoAdsButton").GetComponent<Button>().interactable);
         Assert.True(Player.Click("SettingsCloseButton"));

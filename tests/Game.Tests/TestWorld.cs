@@ -42,7 +42,7 @@ internal static class TestWorld
     public static void Returning(params (string Key, object Value)[] prefs)
     {
         Fresh();
-        PlayerPrefs.SetInt("IdleDestruction.TutorialStep", 8);
+        PlayerPrefs.SetInt(TutorialKey("tutorialStepKey"), 8);
         PlayerPrefs.SetInt("EggProduct", 0);
         PlayerPrefs.SetString("Currency", "1000");
         foreach ((string key, object value) in prefs)
@@ -107,6 +107,12 @@ internal static class TestWorld
     {
         new GameObject("Runner").AddComponent<Runner>().Action = action;
         Player.Frame();
+    }
+
+    /// <summary>A key TutorialManager saves under, taken from the class so that no test spells it.</summary>
+    public static string TutorialKey(string field)
+    {
+        return (string)typeof(TutorialManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
     }
 
     /// <summary>What a new process forgets: the game's cached offline stamp, a new install's activated remote values.</summary>
