@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GarnoNo.Popup;
 using UnityEngine;
 using UnityEngine.Events;
@@ -24,11 +25,9 @@ namespace GarnoNo
         /// </summary>
         private double unpaidSeconds
         {
-            // Uses the current culture for both the write and the read, so a locale change between
-            // runs could break the parse.
-            get { return Convert.ToDouble(PlayerPrefs.GetString("UnpaidSeconds", 0.ToString())); }
+            get { return Convert.ToDouble(PlayerPrefs.GetString("UnpaidSeconds", 0.ToString()), CultureInfo.InvariantCulture); }
             
-            set { PlayerPrefs.SetString("UnpaidSeconds", value.ToString()); }
+            set { PlayerPrefs.SetString("UnpaidSeconds", value.ToString(CultureInfo.InvariantCulture)); }
         }
         bool isOfflineEarningsInitialized = false;
         
@@ -98,14 +97,14 @@ namespace GarnoNo
             if (timeSpendOfflineWithBonus.TotalSeconds > 0)
             {
                 // If the booster is still running now, the whole offline time gets the bonus;
-                // otherwise only the seconds up to its end do.
+                // otherwise only the seconds up to its end do, at most the counted seconds.
                 if (endTime.Subtract(OfflineTimer.Timestamp).TotalSeconds > 0)
                 {
                     result = val;
                 }
                 else
                 {
-                    result = timeSpendOfflineWithBonus.TotalSeconds;
+                    result = Math.Min(timeSpendOfflineWithBonus.TotalSeconds, val);
                 }
                 result = CalculateBoosterBonusSecondsModify(result);
                 isBonusActive = true;
@@ -321,8 +320,8 @@ namespace GarnoNo
             {
                 double addition = 0;
                 IdleBoosterDetails boosterDetails = MarketManager.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
-                // Measured against the last timestamp, before it is reset below.
-                TimeSpan timeSpendOfflineWithBonus = boosterDetails.EndTimestamp.Subtract(OfflineTimer.Timestamp);
+                // Counts only a booster still running now.
+                TimeSpan timeSpendOfflineWithBonus = boosterDetails.EndTimestamp.Subtract(DateTime.UtcNow);
                 if (timeSpendOfflineWithBonus.TotalSeconds > 0)
                 {
                     addition += boosterDetails.Setup.TimeAdd;

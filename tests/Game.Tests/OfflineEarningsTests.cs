@@ -66,6 +66,12 @@ public class OfflineEarningsTests
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_PATH", remote);
         ComeBackAfter(1000);
         Assert.Equal("21.12K", TestWorld.Text("OfflinePopupAmount"));
+
+        Assert.True(Player.Click("OfflinePopupButton"));
+        IdleBoosterDetails booster = MarketManager.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
+        booster.timestamp = DateTime.UtcNow.AddSeconds(-200 - booster.Setup.TimeAdd);
+        ComeBackAfter(1000);
+        Assert.Equal("42.24K", TestWorld.Text("OfflinePopupAmount"));
     }
 
     [Fact]

@@ -35,9 +35,8 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 		{
 			double num = 0;
 			IdleBoosterDetails boosterWithType = GarnoNo.MonoSingleton<MarketManager>.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
-			// The booster counts only if its end lies after the timestamp stored before this
-			// pause; that timestamp is overwritten on the next line.
-			if (boosterWithType.EndTimestamp.Subtract(this.offlineEarnings.Timestamp).TotalSeconds > 0)
+			// The booster counts only if it is still running now.
+			if (boosterWithType.EndTimestamp.Subtract(DateTime.UtcNow).TotalSeconds > 0)
 			{
 				num += boosterWithType.Setup.TimeAdd;
 			}
@@ -120,14 +119,14 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 		{
 			// The stored timestamp was refreshed just before this call, so this checks whether the
 			// booster is still running now. If it is, the whole offline span earns the bonus; if
-			// not, only the seconds until it expired do.
+			// not, only the seconds until it expired do, at most the offline seconds.
 			if (endTimestamp.Subtract(this.offlineEarnings.Timestamp).TotalSeconds > 0)
 			{
 				num = val;
 			}
 			else
 			{
-				num = timeSpan.TotalSeconds;
+				num = Math.Min(timeSpan.TotalSeconds, val);
 			}
 			num = this.CalculateBoosterBonusSecondsModify(num);
 			isBonusActive = true;
