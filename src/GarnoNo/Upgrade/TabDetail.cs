@@ -69,7 +69,7 @@ namespace GarnoNo.Upgrade
                 upgradeWithAdButton.gameObject.SetActive(true);
                 upgradeWithAdButton.interactable = true;
             }
-            else if (currentOwned >= upgradeDetails.GetCurrentPrice() && !UpgradeDetails.IsCompleted())
+            else if (currentOwned >= upgradeDetails.GetCurrentPrice() && !upgradeDetails.IsCompleted())
             {
                 upgradeButton.gameObject.SetActive(true);
                 upgradeButton.interactable = true;
@@ -155,6 +155,7 @@ namespace GarnoNo.Upgrade
 
             iTween.StopByName(gameObject, "HighlightAnim");
             upgradeButton.image.color = UpgradeDetails.Setup.ThemeColor;
+            upgradeWithAdButton.image.color = UpgradeDetails.Setup.ThemeColor;
         }
     }
 }

@@ -25,8 +25,8 @@ namespace GarnoNo.Upgrade
                     return;
 
                 ownedAmount = value;
-                // While inactive the UI is not refreshed; OnEnable reselects the saved tab when
-                // the panel comes back.
+                // While inactive the UI is not refreshed; OnEnable reselects the saved tab and
+                // refreshes the highlights when the panel comes back.
                 if (gameObject.activeInHierarchy)
                     CurrencyUpdated();
             }
@@ -110,6 +110,7 @@ namespace GarnoNo.Upgrade
         {            
             lastSelectedIndex = PlayerPrefs.GetInt(lastTabKey, 0);
             ChangeTabManually(lastSelectedIndex);
+            CurrencyUpdated();
         }
 
         public void ChangeTabManually(int index)
