@@ -160,10 +160,8 @@ public class CameraZoomHandler : MonoBehaviour
     public void ZoomOut()
     {
         targetCameraSize = zoomOutSize;
-        // These string-name stops only stop coroutines started with the same string; here they are
-        // started from IEnumerator values.
-        StopCoroutine("CameraSizeRoutine");
-        StopCoroutine("CameraPosYRoutine");
+        // Stops the size and position routines of a zoom still running, the only coroutines here.
+        StopAllCoroutines();
         StartCoroutine(CameraSizeRoutine(true));
         StartCoroutine(CameraPosYRoutine());
         IsZooming = true;
@@ -183,8 +181,7 @@ public class CameraZoomHandler : MonoBehaviour
     public void ZoomIn()
     {
         targetCameraSize = zoomInSize;
-        StopCoroutine("CameraSizeRoutine");
-        StopCoroutine("CameraPosYRoutine");
+        StopAllCoroutines();
         StartCoroutine(CameraSizeRoutine(false));
         IsZooming = true;
         MonoSingleton<FactoryManager>.Instance.HandleZoomFloorCanvases(false, true);

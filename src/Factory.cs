@@ -33,6 +33,7 @@ public class Factory : MonoBehaviour
     private static float lastSoundPlayedAt = 0;
     private static AudioTypes lastPlayedSound = 0;
     private float dontPlayCoolDown = .05f;
+    private float initialFixedDeltaTime;
     /// <summary>
     /// Looks up settings by FloorNumber as a position in the setup list, so floor order must match
     /// the order of Factories in FactorySetup.
@@ -56,6 +57,7 @@ public class Factory : MonoBehaviour
         // OverlapCircleNonAlloc fills this fixed buffer, so a destructive explosion reaches at
         // most 10 products per blast.
         productsToExplode = new Collider2D[10];
+        initialFixedDeltaTime = Time.fixedDeltaTime;
         productionFactory.OnProductSpawn += OnProductSpawn;
         productionFactory.OnSpecialProductSpawn += OnSpecialProductSpawn;
         if (IsFactoryUnlocked)
@@ -264,7 +266,6 @@ public class Factory : MonoBehaviour
         float transitionTime = .5f;
         float slowMotionTime = MonoSingleton<GameManager>.Instance.Settings.BonusItemCrushSlowMotionTime;
         var targetTimescale = 0.1f;
-        float initialFixedDeltaTime = Time.fixedDeltaTime;
 
         while (timer < transitionTime)
         {

@@ -22,6 +22,7 @@ public class FloorTests
 
         Assert.InRange(Time.time, 30, 61);
         Assert.True(Player.Click("BonusButton"));
+        TestWorld.OnMain(() => MonoSingleton<FactoryManager>.Instance.SpawnSpecialProduct(false));
         for (int i = 0; i < 200 && Player.Find("PopupBonus(Clone)") == null; i++)
         {
             Player.Wait(0.1f);
@@ -29,7 +30,7 @@ public class FloorTests
 
         Assert.True(Time.timeScale < 1);
         Player.Wait(5);
-        Assert.Equal(1, Time.timeScale);
+        Assert.Equal((1, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
         string amount = TestWorld.Text("BonusPopupAmount");
         double before = Currency;
         Assert.True(Player.Click("BonusPopupButton"));
@@ -111,5 +112,15 @@ public class FloorTests
         Assert.Equal(0, Camera.main.transform.position.y, 0.01);
         Assert.True(MarketUp);
         Assert.Equal("+20 $", TestWorld.Text("ProductCard(Clone)/Value"));
+
+        Assert.True(Player.Click("ZoomButton"));
+        Player.Wait(0.5f);
+        Assert.True(Player.Click("FloorIndicator(Clone)#2"));
+        for (int i = 0; i < 10; i++)
+        {
+            Player.Wait(0.1f);
+            Assert.InRange(Camera.main.transform.position.y, 0, 10.01);
+            Assert.Contains("Floor2ZoomButton disabled", Player.Screen());
+        }
     }
 }
