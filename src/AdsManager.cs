@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GameAnalyticsSDK;
 using PresageLib;
@@ -32,11 +33,11 @@ public class AdsManager : MonoSingleton<AdsManager>
         {
             // Stored as a string because PlayerPrefs has no double type; the default "0" lets the
             // first interstitial pass the cooldown.
-            return System.Convert.ToDouble(PlayerPrefs.GetString("LastIntersShowedTimeKey", "0"));
+            return System.Convert.ToDouble(PlayerPrefs.GetString("LastIntersShowedTimeKey", "0"), CultureInfo.InvariantCulture);
         }
         set
         {
-            PlayerPrefs.SetString("LastIntersShowedTimeKey", value.ToString());
+            PlayerPrefs.SetString("LastIntersShowedTimeKey", value.ToString(CultureInfo.InvariantCulture));
         }
     }
 
@@ -44,11 +45,11 @@ public class AdsManager : MonoSingleton<AdsManager>
     {
         get
         {
-            return System.Convert.ToDouble(PlayerPrefs.GetString("LastRewardedShowedTimeKey", "0"));
+            return System.Convert.ToDouble(PlayerPrefs.GetString("LastRewardedShowedTimeKey", "0"), CultureInfo.InvariantCulture);
         }
         set
         {
-            PlayerPrefs.SetString("LastRewardedShowedTimeKey", value.ToString());
+            PlayerPrefs.SetString("LastRewardedShowedTimeKey", value.ToString(CultureInfo.InvariantCulture));
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GarnoNo;
 using TMPro;
 using UnityEngine;
@@ -96,7 +97,7 @@ public class DeveloperPanelHandler : RGMonoBehaviour
         PlayerPrefs.Save();
 
         PlayerPrefs.SetInt(Constants.AB_GROUP_KEY, groupKey);
-        PlayerPrefs.SetString(IDUserDataManager.CURRENCY_KEY, customMoney.ToString());
+        PlayerPrefs.SetString(IDUserDataManager.CURRENCY_KEY, customMoney.ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.SetInt(Constants.DEV_MODE_NO_ADS_KEY, noAds ? 1 : 0);
         PlayerPrefs.SetInt(IDUserDataManager.CUSTOM_FACTORY, factoryKey);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine.Events;
 using GameAnalyticsSDK;
 using GarnoNo;
@@ -131,8 +132,8 @@ public class IDUserDataManager : RGUserDataManager
             if (!isUserExpLoaded)
             {
                 // Doubles are persisted as strings because PlayerPrefs has no double type; this
-                // parse and ToString both use the current culture.
-                userExp = Convert.ToDouble(PlayerPrefs.GetString(UserExpKey, "0"));
+                // parse and ToString both use the invariant culture, so a locale change keeps them.
+                userExp = Convert.ToDouble(PlayerPrefs.GetString(UserExpKey, "0"), CultureInfo.InvariantCulture);
                 isUserExpLoaded = true;
             }
 
@@ -141,7 +142,7 @@ public class IDUserDataManager : RGUserDataManager
         set
         {
             userExp = value;
-            PlayerPrefs.SetString(UserExpKey, userExp.ToString());
+            PlayerPrefs.SetString(UserExpKey, userExp.ToString(CultureInfo.InvariantCulture));
             // Listeners get the new value after it has been saved.
             OnUserExpUpdate?.Invoke(userExp);
         }
@@ -153,7 +154,7 @@ public class IDUserDataManager : RGUserDataManager
         {
             if (!isCollectCurrencyLoaded)
             {
-                collectCurrency = Convert.ToDouble(PlayerPrefs.GetString(CollectCurrencyKey, "0"));
+                collectCurrency = Convert.ToDouble(PlayerPrefs.GetString(CollectCurrencyKey, "0"), CultureInfo.InvariantCulture);
                 isCollectCurrencyLoaded = true;
             }
 
@@ -162,7 +163,7 @@ public class IDUserDataManager : RGUserDataManager
         set
         {
             collectCurrency = value;
-            PlayerPrefs.SetString(CollectCurrencyKey, collectCurrency.ToString());
+            PlayerPrefs.SetString(CollectCurrencyKey, collectCurrency.ToString(CultureInfo.InvariantCulture));
             OnCollectCurrencyUpdate?.Invoke(collectCurrency);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GarnoNo;
 using UnityEngine;
 using UnityEngine.Events;
@@ -63,7 +64,7 @@ public class LevelManager : MonoSingleton<LevelManager>
         set
         {
             currExp = value;
-            PlayerPrefs.SetString(CurrExpKey, currExp.ToString());
+            PlayerPrefs.SetString(CurrExpKey, currExp.ToString(CultureInfo.InvariantCulture));
         }
     }
 
@@ -73,7 +74,7 @@ public class LevelManager : MonoSingleton<LevelManager>
         set
         {
             totalLevelExp = value;
-            PlayerPrefs.SetString(TotalLevelExpKey, totalLevelExp.ToString());
+            PlayerPrefs.SetString(TotalLevelExpKey, totalLevelExp.ToString(CultureInfo.InvariantCulture));
         }
     }
 
@@ -102,7 +103,7 @@ public class LevelManager : MonoSingleton<LevelManager>
         }
         else
         {
-            currExp = Convert.ToDouble(PlayerPrefs.GetString(CurrExpKey, "0"));
+            currExp = Convert.ToDouble(PlayerPrefs.GetString(CurrExpKey, "0"), CultureInfo.InvariantCulture);
         }
 
         _exp = PlayerPrefs.GetString(TotalLevelExpKey, "NA");
@@ -112,7 +113,7 @@ public class LevelManager : MonoSingleton<LevelManager>
         }
         else
         {
-            totalLevelExp = Convert.ToDouble(PlayerPrefs.GetString(TotalLevelExpKey, "0"));
+            totalLevelExp = Convert.ToDouble(PlayerPrefs.GetString(TotalLevelExpKey, "0"), CultureInfo.InvariantCulture);
         }
         #endregion
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GarnoNo.Popup;
 using UnityEngine;
 using UnityEngine.Events;
@@ -24,11 +25,11 @@ namespace GarnoNo
         /// </summary>
         private double unpaidSeconds
         {
-            // Uses the current culture for both the write and the read, so a locale change between
-            // runs could break the parse.
-            get { return Convert.ToDouble(PlayerPrefs.GetString("UnpaidSeconds", 0.ToString())); }
+            // Uses the invariant culture for both the write and the read, so a locale change between
+            // runs keeps the value.
+            get { return Convert.ToDouble(PlayerPrefs.GetString("UnpaidSeconds", 0.ToString()), CultureInfo.InvariantCulture); }
             
-            set { PlayerPrefs.SetString("UnpaidSeconds", value.ToString()); }
+            set { PlayerPrefs.SetString("UnpaidSeconds", value.ToString(CultureInfo.InvariantCulture)); }
         }
         bool isOfflineEarningsInitialized = false;
         

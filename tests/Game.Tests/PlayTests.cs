@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GarnoNo;
 using UnityEngine;
@@ -110,6 +111,24 @@ public class PlayTests
         Assert.True(Player.Click("CollectPopupX" + multiplier + "Button"));
         Player.Wait(4);
         Assert.Equal(currency + 500 + pool * multiplier, IDUserDataManager.Instance.Currency, 3);
+
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            TestWorld.Returning(("string:CollectCurrency", "2.5"));
+            Assert.Equal(2.5, IDUserDataManager.Instance.CollectCurrency);
+            Assert.True(Player.Click("CollectButton"));
+            Player.Wait(1);
+            Assert.True(Player.Click("CollectPopupButton"));
+            Player.Wait(4);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        TestWorld.Restart();
+        Assert.InRange(IDUserDataManager.Instance.Currency, 1002.5, 1003);
     }
 
     [Fact]

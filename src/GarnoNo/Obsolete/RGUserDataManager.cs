@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -29,7 +30,7 @@ namespace GarnoNo.Obsolete
         public bool IsNewUser { get; private set; }
 
         /// <summary>
-        /// Saved as a string in the current culture; listeners get the new value after it is saved.
+        /// Saved as a string in the invariant culture; listeners get the new value after it is saved.
         /// </summary>
         public double Currency
         {
@@ -37,7 +38,7 @@ namespace GarnoNo.Obsolete
             set
             {
                 currency = value;
-                PlayerPrefs.SetString(CURRENCY_KEY, value.ToString());
+                PlayerPrefs.SetString(CURRENCY_KEY, value.ToString(CultureInfo.InvariantCulture));
                 OnCurrencyUpdate?.Invoke(value);
             }
         }
@@ -74,11 +75,11 @@ namespace GarnoNo.Obsolete
             if (IsNewUser)
             {
                 currency = StartingCurrency;
-                PlayerPrefs.SetString(CURRENCY_KEY, currency.ToString());
+                PlayerPrefs.SetString(CURRENCY_KEY, currency.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
-                currency = Convert.ToDouble(PlayerPrefs.GetString(CURRENCY_KEY, "0"));
+                currency = Convert.ToDouble(PlayerPrefs.GetString(CURRENCY_KEY, "0"), CultureInfo.InvariantCulture);
             }
 
             visibleCurrency = currency;
