@@ -109,6 +109,7 @@ public class BonusManager : RGMonoBehaviour
     {
         if (PurchaseManager.Instance)
         {
+            PurchaseManager.Instance.OnPurchaseInitialized -= CheckHasAds;
             PurchaseManager.Instance.OnPurchaseCompleted -= OnPurchaseCompleted;
         }
 

@@ -208,9 +208,7 @@ public class IDUserDataManager : RGUserDataManager
                                 +
                                 MonoSingleton<LevelManager>.Instance.GetRequiredLevelExp(
                                     MonoSingleton<LevelManager>.Instance.CurrentLevel);
-            // Reads the backing field, so UserExp must have been loaded by an earlier get or this
-            // compares against 0.
-            if (userExp + value > levelMaxPoint)
+            if (UserExp + value > levelMaxPoint)
             {
                 UserExp = levelMaxPoint;
             }

@@ -75,7 +75,7 @@ public class MachineHammerMoving : MachineMoving
             t = 1;
             var _machineSpeedsLevel =
                 MonoSingleton<MarketManager>.Instance
-                    .GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, 1)
+                    .GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, factory.FloorNumber)
                     .CurrentLevel > 0;
             if (MonoSingleton<FactoryManager>.Instance.ActiveFactory == factory &&
                 !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && _machineSpeedsLevel)

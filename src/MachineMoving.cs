@@ -106,7 +106,7 @@ public class MachineMoving : RGMonoBehaviour
 
                         var _isMachineSpeedsUpgradeAvailable =
                             MonoSingleton<MarketManager>.Instance
-                                .GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed,0)
+                                .GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, factory.FloorNumber)
                                 .CurrentLevel > 0;
 
                         if (MonoSingleton<FactoryManager>.Instance.ActiveFactory == factory &&

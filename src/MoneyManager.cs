@@ -55,7 +55,7 @@ public class MoneyManager : MonoSingleton<MoneyManager>
             // Overlap means within 1.2 units horizontally and 0.28 vertically.
             if (Math.Abs(position.x - currMoney.transform.position.x) < 1.2f)
             {
-                if (Math.Abs(position.y - currMoney.transform.position.y) < 0.28f)
+                if (Math.Abs(position.y + offsetY - currMoney.transform.position.y) < 0.28f)
                 {
                     return false;
                 }

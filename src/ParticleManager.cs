@@ -27,14 +27,16 @@ public class ParticleManager : MonoSingleton<ParticleManager>
     [SerializeField] private ParticleSystem specialParticle;
 
     /// <summary>
-    /// These lists are created only when CommandRoutine starts in Start. Queuing a crush or splash
-    /// before then meets a null list.
+    /// These lists are created in Awake, so a crush or splash queued in another object's Start is
+    /// kept until CommandRoutine runs it.
     /// </summary>
     private List<ParticleCommand> crushCommands;
     private List<ParticleCommand> splashCommands;
 
     void Awake()
     {
+        crushCommands = new List<ParticleCommand>();
+        splashCommands = new List<ParticleCommand>();
     }
 
     void Start()
@@ -44,9 +46,6 @@ public class ParticleManager : MonoSingleton<ParticleManager>
 
     IEnumerator CommandRoutine()
     {
-        crushCommands = new List<ParticleCommand>();
-        splashCommands = new List<ParticleCommand>();
-
         while (true)
         {
             if (crushCommands.Count > 0)

@@ -58,8 +58,7 @@ public class PipeMachine : MachineMoving
             IsGoingDown = true;
             t = 1f;
 
-            // The start sound checks the speed upgrade of floor 2, not this factory's floor.
-            bool isLevelAvailable = MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, 2).CurrentLevel > 0;
+            bool isLevelAvailable = MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, factory.FloorNumber).CurrentLevel > 0;
 
             if (MonoSingleton<FactoryManager>.Instance.ActiveFactory == factory && !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && isLevelAvailable)
                 SoundManager.PlaySound(AudioTypes.Machine3Start, 1f);

@@ -83,8 +83,7 @@ public class ProductionLineMoving : RGMonoBehaviour
             sp.transform.position = positon + new Vector3(randomXOffset, 0, 0);
             sp.SetUp(spriteDetail.GetRandomColor(), i);
             SplashEffects.Add(sp);
-            // Deactivation removes the effect from the list. A pooled object reused here gains one
-            // more subscription each time.
+            // Deactivation removes the effect from the list and this subscription.
             sp.OnDeactivate += SplashObjectDeactivated;
         }
     }
@@ -102,6 +101,7 @@ public class ProductionLineMoving : RGMonoBehaviour
 
     private void SplashObjectDeactivated(PoolableObject splashedObject)
     {
+        splashedObject.OnDeactivate -= SplashObjectDeactivated;
         var sp = splashedObject as SplashEffect;
         if (sp != null)
         {
@@ -111,6 +111,7 @@ public class ProductionLineMoving : RGMonoBehaviour
     
     private void CrushedObjectDeactivated(PoolableObject crushedObject)
     {
+        crushedObject.OnDeactivate -= CrushedObjectDeactivated;
         var cp = crushedObject as CrushedProduct;
         if (cp != null)
         {
