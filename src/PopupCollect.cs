@@ -206,7 +206,7 @@ public class PopupCollect : PopupBase
 
     private void OnRewardedVideoAvailabilityChangedEvent(string adUnit)
     {
-        multipliedCollectButton.interactable = true;
+        multipliedCollectButton.interactable = !TutorialManager.TutorialOnProgress;
     }
 
     private void OnRewardedVideoReceivedReward(string adUnit, string key, float value)

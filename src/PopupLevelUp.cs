@@ -90,6 +90,7 @@ public class PopupLevelUp : PopupBase
     public override void Close(float delay = 0)
     {
         MoPubManager.OnRewardedVideoLoadedEvent -= OnRewardedVideoAvailabilityChangedEvent;
+        UnregisterListeners();
         base.Close(delay);
     }
 

@@ -108,21 +108,24 @@ public class PopupSettings : PopupBase
 
     public void OnRubyInstagramButtonTap()
     {
-        // The tapped flag is set before the link opens. The reward is not guarded by it, so every
-        // tap grants currency again.
+        // The tapped flag is set before the link opens; only the first tap is rewarded.
+        bool isFirstTap = !IDUserDataManager.Instance.IsRubyInstagramTapped;
         IDUserDataManager.Instance.IsRubyInstagramTapped = true;
         Application.OpenURL("instagram://user?username=examplestudio");
         SoundManager.PlaySound(AudioTypes.ButtonClick, 3);
-        StartCoroutine(GiveInstagramRewardCoroutine(1));
+        if (isFirstTap)
+            StartCoroutine(GiveInstagramRewardCoroutine(1));
     }
     
     public void OnZENTETRAInstagramButtonTap()
     {
+        bool isFirstTap = !IDUserDataManager.Instance.IsZENTETRAInstagramTapped;
         IDUserDataManager.Instance.IsZENTETRAInstagramTapped = true;
         Application.OpenURL("instagram://user?username=examplepublisher");
 
         SoundManager.PlaySound(AudioTypes.ButtonClick, 3);
-        StartCoroutine(GiveInstagramRewardCoroutine(2));
+        if (isFirstTap)
+            StartCoroutine(GiveInstagramRewardCoroutine(2));
     }
 
     /// <summary>

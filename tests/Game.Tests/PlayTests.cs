@@ -63,6 +63,11 @@ public class PlayTests
         Assert.True(Player.Click("BoosterCard(Clone)/ReadyButton"));
         Player.Wait(3);
         Assert.Equal(TutorialStep.UpperFloors, Step);
+        Assert.True(Player.Click("BoosterCard(Clone)/ReadyButton#2"));
+        Assert.True(Player.Click("CollectButton"));
+        Player.Wait(1);
+        Assert.DoesNotContain(new[] { 2, 3, 4 }, m => Player.Click("CollectPopupX" + m + "Button"));
+        Assert.True(Player.Click("CollectPopupButton"));
         MonoSingleton<MarketManager>.Instance.GetBoosterWithType(BoosterType.ManagerFrenzy).timestamp = DateTime.UtcNow.AddSeconds(-31);
         Player.Wait(23);
         Player.Flick(false);

@@ -25,7 +25,7 @@ public class SettingsAndAdsTests
     }
 
     [Fact]
-    public void SettingsSaveSoundAndHapticsAndTheSocialLinksPay()
+    public void SettingsSaveSoundAndHapticsAndTheSocialLinksPayOnce()
     {
         TestWorld.Returning();
         double currency = IDUserDataManager.Instance.Currency;
@@ -39,6 +39,9 @@ public class SettingsAndAdsTests
 
         Assert.Equal(currency + 400, IDUserDataManager.Instance.Currency, 6);
         Assert.Equal((currency + 400).AbbrivateNum(), TestWorld.Text("TopMenu/CurrencyText"));
+        Assert.True(Player.Click("RubyInstagramButton"));
+        Player.Wait(1);
+        Assert.Equal(currency + 400, IDUserDataManager.Instance.Currency, 6);
         string log = TestWorld.Log.ToString();
         Assert.Contains("Social.ShowLeaderboardUI", log);
         Assert.Contains("OpenURL instagram://user?username=examplestudio", log);
