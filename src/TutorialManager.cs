@@ -276,7 +276,6 @@ public class TutorialManager : GarnoNo.MonoSingleton<TutorialManager>
         {
             yield return null;
         }
-        // Restored before Hide, whose routine waits in scaled time.
         Time.timeScale = 1;
         
         crushItemScreen.Hide();

@@ -19,6 +19,7 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
     [SerializeField] private bool popupOnly;
 
     private Vector3 girlInitialPos;
+    private Vector3 popupInitialPos;
     private Color initialBgColor;
 
     private float girlAppearTime = 0.5f;
@@ -29,13 +30,14 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
 
     private bool withBackground;
 
-    void Start ()
+    void Awake ()
     {
         // Assigning a popup forces popup-only mode, whatever the inspector flag says. Otherwise
         // theGirl must be set.
         if(popup != null)
         {
             popupOnly = true;
+            popupInitialPos = popup.position;
         }
 
         else
@@ -60,6 +62,7 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
         
         if(!popupOnly)
         {
+            theGirl.transform.position = girlInitialPos;
             GarnoNo.iTween.MoveFrom(theGirl, GarnoNo.iTween.Hash("name", "ShowGirl", "position", theGirlEntrancePosition.position, "time", girlAppearTime, "easetype", GarnoNo.iTween.EaseType.easeInSine, "ignoretimescale", true));
         }
 
@@ -75,6 +78,7 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
 
         if(popupOnly)
         {
+            popup.position = popupInitialPos;
             GarnoNo.iTween.MoveFrom(popup.gameObject, GarnoNo.iTween.Hash("name", "ShowPopup", "position", popupEntrancePosition.position, "time", popupAppearTime, "easetype", GarnoNo.iTween.EaseType.easeOutBack, "ignoretimescale", true));
             PlayPopSound();
         }        
@@ -99,7 +103,7 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
         // Stops running show tweens on this object and its children so they don't fight the hide
         // tweens.
         GarnoNo.iTween.Stop(gameObject, true);
-        yield return new WaitForSeconds(.05f);
+        yield return new WaitForSecondsRealtime(.05f);
 
         
 
@@ -107,18 +111,18 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
 
         if (!popupOnly)
         {
-            GarnoNo.iTween.ScaleTo(speechContainer.gameObject, GarnoNo.iTween.Hash("name", "HideSpeech", "scale", Vector3.zero, "time", bubbleAppearTime, "easetype", GarnoNo.iTween.EaseType.easeInBack));
+            GarnoNo.iTween.ScaleTo(speechContainer.gameObject, GarnoNo.iTween.Hash("name", "HideSpeech", "scale", Vector3.zero, "time", bubbleAppearTime, "easetype", GarnoNo.iTween.EaseType.easeInBack, "ignoretimescale", true));
         }
         if (!popupOnly)
         {
-            GarnoNo.iTween.MoveTo(theGirl, GarnoNo.iTween.Hash("name", "HideGirl", "position", theGirlEntrancePosition.position, "time", girlAppearTime, "delay", bubbleAppearTime, "easetype", GarnoNo.iTween.EaseType.easeInSine));
+            GarnoNo.iTween.MoveTo(theGirl, GarnoNo.iTween.Hash("name", "HideGirl", "position", theGirlEntrancePosition.position, "time", girlAppearTime, "delay", bubbleAppearTime, "easetype", GarnoNo.iTween.EaseType.easeInSine, "ignoretimescale", true));
         }
         if (popupOnly)
         {
             GarnoNo.iTween.MoveTo(popup.gameObject, GarnoNo.iTween.Hash("name", "HidePopup", "position", popupEntrancePosition.position, "time", popupAppearTime, "easetype", GarnoNo.iTween.EaseType.easeInBack, "ignoretimescale", true));
         }
         // The fade waits 0.7 s for the character to leave. Its completion deactivates the screen.
-        GarnoNo.iTween.ValueTo(bgWithAlpha.gameObject, GarnoNo.iTween.Hash("name", "HideBg", "from", withBackground ? 0.5f : 0f, "to", 0f, "time", bgAppearTime, "delay", popupOnly ? 0f : girlAppearTime + bubbleAppearTime, "onupdatetarget", gameObject, "onupdate", "OnTweenUpdate", "oncompletetarget", gameObject, "oncomplete", "OnHideComplete"));
+        GarnoNo.iTween.ValueTo(bgWithAlpha.gameObject, GarnoNo.iTween.Hash("name", "HideBg", "from", withBackground ? 0.5f : 0f, "to", 0f, "time", bgAppearTime, "delay", popupOnly ? 0f : girlAppearTime + bubbleAppearTime, "onupdatetarget", gameObject, "onupdate", "OnTweenUpdate", "oncompletetarget", gameObject, "oncomplete", "OnHideComplete", "ignoretimescale", true));
     }
 
     private void OnTweenUpdate(float val)
