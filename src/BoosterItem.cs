@@ -128,7 +128,7 @@ public class BoosterItem : MarketItem
         }
         else
         {
-            state = BoosterState.Ready;
+            state = BoosterState.Inactive;
         }
 
         // The animator is triggered only on a real state change, or on the first pass after

@@ -37,7 +37,7 @@ public class NotificationPanelHandler : RGMonoBehaviour
         // Activate first, because StartCoroutine cannot run on an inactive object.
         gameObject.SetActive(true);
         StopCoroutine("DisappearRoutine");
-        StartCoroutine(AppearRoutine());
+        StartCoroutine("AppearRoutine");
     }
 
     public void Disappear()
@@ -45,7 +45,7 @@ public class NotificationPanelHandler : RGMonoBehaviour
         StopCoroutine("AppearRoutine");
         // StartCoroutine fails on an inactive object, so an already hidden panel is left as it is.
         if (gameObject.activeInHierarchy)
-            StartCoroutine(DisappearRoutine());
+            StartCoroutine("DisappearRoutine");
     }
 
     /// <summary>
