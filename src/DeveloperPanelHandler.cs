@@ -54,10 +54,10 @@ public class DeveloperPanelHandler : RGMonoBehaviour
 
     public void OnMoneyChange(string option)
     {
-        // Empty input counts as 0. The floor below then raises it, so the stored amount is never
-        // under 200.
+        // Empty or non-numeric input counts as 0. The floor below then raises it, so the stored
+        // amount is never under 200.
         if (!string.IsNullOrEmpty(option))
-            customMoney = Convert.ToDouble(option);
+            double.TryParse(option, out customMoney);
         else
             customMoney = 0;
 

@@ -139,7 +139,7 @@ public class ProductItem : MarketItem
     }
     public void Appear(float delay, bool isInstant, IdleProductDetails detailsParam)
     {
-        if (gameObject.activeInHierarchy && isInstant == false)
+        if (gameObject.activeInHierarchy && isInstant == false && detailsParam != null)
         {
             StartCoroutine(AppearRoutine(delay, detailsParam));
         }
