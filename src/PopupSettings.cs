@@ -114,7 +114,9 @@ public class PopupSettings : PopupBase
         Application.OpenURL("instagram://user?username=examplestudio");
         SoundManager.PlaySound(AudioTypes.ButtonClick, 3);
         if (isFirstTap)
+        {
             StartCoroutine(GiveInstagramRewardCoroutine(1));
+        }
     }
     
     public void OnZENTETRAInstagramButtonTap()
@@ -125,7 +127,9 @@ public class PopupSettings : PopupBase
 
         SoundManager.PlaySound(AudioTypes.ButtonClick, 3);
         if (isFirstTap)
+        {
             StartCoroutine(GiveInstagramRewardCoroutine(2));
+        }
     }
 
     /// <summary>
