@@ -191,7 +191,7 @@ public class AdsManager : MonoSingleton<AdsManager>
         adUnitToLoadedMapping[adUnit] = false;
     }
 
-    void OnRewardedVideoReceivedReward(string arg1, string arg2, float arg3)
+    void OnRewardedVideoReceivedReward(string adUnit, string label, float amount)
     {
         // Stored in milliseconds, the same unit as the interstitial time checks.
         LastRewardedShowedTime = Helper.CurrentTimeSpan().TotalMilliseconds;
@@ -273,7 +273,7 @@ public class AdsManager : MonoSingleton<AdsManager>
         {
             var rewardedVideoAdUnitId = _rewardedVideoAdUnits.First();
 
-            var earnedReward = new List<MoPubBase.MediationSetting>
+            var mediationSettings = new List<MoPubBase.MediationSetting>
             {
                 new MoPubBase.MediationSetting.AdMob
                 {
@@ -283,7 +283,7 @@ public class AdsManager : MonoSingleton<AdsManager>
                 }
             };
 
-            MoPubAndroid.RequestRewardedVideo(rewardedVideoAdUnitId, earnedReward);
+            MoPubAndroid.RequestRewardedVideo(rewardedVideoAdUnitId, mediationSettings);
             lastRequestedRewardedTime = now;
         }
     }
