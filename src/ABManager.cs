@@ -25,7 +25,7 @@ public class ABManager : MonoSingleton<ABManager>
         get
         {
             // 100 is used whenever the Firebase manager is absent.
-            var resultVal = 100;
+            var resultVal = Constants.FirebaseKeys.ADS_DEFAULT;
 
             var _firebaseManager = MonoSingleton<FirebaseManager>.Instance;
 

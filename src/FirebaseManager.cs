@@ -61,15 +61,15 @@ public class FirebaseManager : MonoSingleton<FirebaseManager>
         // These are the values that are used if we haven't fetched data from the
         // server
         // yet, or if we ask for values that the server doesn't have:
-        defaults.Add("ads_interval", 100);
-        defaults.Add("group_id", 67);
-        defaults.Add("offline_earnings_multiplier", 1d);
-        defaults.Add("offline_earnings_max_seconds", 3000);
+        defaults.Add("ads_interval", Constants.FirebaseKeys.ADS_DEFAULT);
+        defaults.Add("group_id", Constants.FirebaseKeys.GROUP_DEFAULT);
+        defaults.Add("offline_earnings_multiplier", Constants.FirebaseKeys.OFFLINE_EARNINGS_MULTIPLIER_DEFAULT);
+        defaults.Add("offline_earnings_max_seconds", Constants.FirebaseKeys.OFFLINE_EARNINGS_MAX_SECONDS_DEFAULT);
 
         FirebaseRemoteConfig.SetDefaults(defaults);
 
 
-        // Set only after defaults are registered; until then the getters use literal fallbacks
+        // Set only after defaults are registered; until then the getters use fallbacks
         // that match these defaults.
         isFirebaseInitialized = true;
     }
@@ -84,25 +84,22 @@ public class FirebaseManager : MonoSingleton<FirebaseManager>
     public int GetAdsInterval()
     {
         // The fallback 100 must stay equal to the "ads_interval" default.
-        long adInter = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("ads_interval").LongValue : 100;
+        long adsInterval = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("ads_interval").LongValue : Constants.FirebaseKeys.ADS_DEFAULT;
         // Narrowing to int truncates any remote value outside the int range.
-        return (int)adInter;
+        return (int)adsInterval;
     }
 
     public int GetOfflineEarningsMaxSeconds()
     {
-        long offlinRatio;
+        long maxSeconds;
 
-        offlinRatio = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("offline_earnings_max_seconds").LongValue : 3000;
-        return (int)offlinRatio;
+        maxSeconds = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("offline_earnings_max_seconds").LongValue : Constants.FirebaseKeys.OFFLINE_EARNINGS_MAX_SECONDS_DEFAULT;
+        return (int)maxSeconds;
     }
 
     public double GetOfflineEarningsMultiplier()
     {
-        double currencyMultp;
-        currencyMultp = isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("offline_earnings_multiplier").DoubleValue : 1;
-
-        return currencyMultp;
+        return isFirebaseInitialized ? FirebaseRemoteConfig.GetValue("offline_earnings_multiplier").DoubleValue : Constants.FirebaseKeys.OFFLINE_EARNINGS_MULTIPLIER_DEFAULT;
     }
 
 }
