@@ -96,8 +96,6 @@ public class ABManager : MonoSingleton<ABManager>
 
     public FactorySetup GetFactorySetup()
     {
-        var _setup = factorySetups.FirstOrDefault(o => o.VersionKey == FactoryKey);
-
-        return _setup;
+        return factorySetups.FirstOrDefault(o => o.VersionKey == FactoryKey);
     }
 }

@@ -57,8 +57,7 @@ public class Booster<T> where T : BoosterSetup
     {
         get
         {
-            var endTime = timestamp.AddSeconds(Setup.TimeAdd);
-            return endTime;
+            return timestamp.AddSeconds(Setup.TimeAdd);
         }
     }
 }

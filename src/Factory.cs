@@ -210,7 +210,6 @@ public class Factory : MonoBehaviour
         {
             productionLine.LineStuckCount--;
         }
-        var productData = product.GetProductDetails();
         var productSetup = product.ProductDetail;
         Vector3 productPos = product.transform.position;
         Vector3 effectPos = new Vector3(productPos.x, productionLine.ProductionLineTransform.position.y, 0);
