@@ -125,9 +125,9 @@ public class BonusManager : RGMonoBehaviour
     /// </summary>
     void CalculateNewInterval()
     {
-        var minMuliplied = minSpawn * 100;
+        var minMultiplied = minSpawn * 100;
         var maxMultiplied = maxSpawn * 100;
-        spawnInterval = Random.Range(minMuliplied, maxMultiplied) / (float) 100;
+        spawnInterval = Random.Range(minMultiplied, maxMultiplied) / 100;
     }
 
     public void OnBonusTap()
@@ -146,9 +146,9 @@ public class BonusManager : RGMonoBehaviour
             "oncomplete", "OnBonusAnimEnd"));
     }
 
-    void OnBonusUpdate(float val)
+    void OnBonusUpdate(float fillAmount)
     {
-        fillImage.fillAmount = val;
+        fillImage.fillAmount = fillAmount;
     }
 
     /// <summary>
