@@ -263,9 +263,9 @@ public class BoosterItem : MarketItem
     /// <summary>
     /// While locked, UpdateState leaves the state unchanged.
     /// </summary>
-    public void LockStateChange(bool val)
+    public void LockStateChange(bool isLocked)
     {
-        dontChangeStateDuringTutorial = val;
+        dontChangeStateDuringTutorial = isLocked;
     }
     
     #endregion

@@ -68,9 +68,9 @@ public class FactoryManager : MonoSingleton<FactoryManager>
     {
         if (MonoSingleton<ABManager>.Instance.CustomFactoryNumber != 0)
         {
-            int i = MonoSingleton<ABManager>.Instance.CustomFactoryNumber - 1;
-            factories[i].UnlockFactory(false);
-            TargetFloor = i;
+            int floor = MonoSingleton<ABManager>.Instance.CustomFactoryNumber - 1;
+            factories[floor].UnlockFactory(false);
+            TargetFloor = floor;
             cameraTransform.position = ActiveFactory.transform.position;
         }
 
@@ -203,8 +203,8 @@ public class FactoryManager : MonoSingleton<FactoryManager>
         OnSpecialProductCrush?.Invoke();
     }
 
-    public void LockFlick(bool val)
+    public void LockFlick(bool isLocked)
     {
-        dontChangeFloor = val;
+        dontChangeFloor = isLocked;
     }
 }
