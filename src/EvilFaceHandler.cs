@@ -44,10 +44,10 @@ public class EvilFaceHandler : RGMonoBehaviour
     {
         // The same index picks the mouth, so Mouths needs at least as many entries as Eyes, paired
         // by position.
-        int chooseEye = UnityEngine.Random.Range(0, settings.Eyes.Length);
+        int faceIndex = UnityEngine.Random.Range(0, settings.Eyes.Length);
 
-        eye.sprite = settings.Eyes[chooseEye];
-        mouth.sprite = settings.Mouths[chooseEye];
+        eye.sprite = settings.Eyes[faceIndex];
+        mouth.sprite = settings.Mouths[faceIndex];
 
         transform.localRotation = Quaternion.Euler(0, 0, UnityEngine.Random.Range(-settings.RotationRange, settings.RotationRange));
         transform.localScale = Vector3.one * UnityEngine.Random.Range(settings.GeneralScaleMin, settings.GeneralScaleMax);

@@ -46,11 +46,11 @@ public class FactoryUnlockButton : RGMonoBehaviour
     private void CheckUnlockAvailable(double currentCurrency)
     {
         int currentLevel = LevelManager.Instance.CurrentLevel;
-        int requiredlevel = factory.RequiredLevel;
+        int requiredLevel = factory.RequiredLevel;
 
         double requiredPrice = factory.UnlockPrice;
 
-        bool levelRequirement = currentLevel >= requiredlevel;
+        bool levelRequirement = currentLevel >= requiredLevel;
         bool priceRequirement = currentCurrency >= requiredPrice;
 
         // The first pass always redraws; previous flags default to false, so without isFirstCheck
@@ -79,7 +79,7 @@ public class FactoryUnlockButton : RGMonoBehaviour
                 }
 
                 reachLevelText.text = string.Format("Reach Level {0} to unlock \n {1}",
-                    requiredlevel, factoryNameText);
+                    requiredLevel, factoryNameText);
             }
 
             else
