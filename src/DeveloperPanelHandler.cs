@@ -53,30 +53,30 @@ public class DeveloperPanelHandler : RGMonoBehaviour
         factoryKey = option;
     }
 
-    public void OnMoneyChange(string option)
+    public void OnMoneyChange(string text)
     {
         // Empty or non-numeric input counts as 0. The floor below then raises it, so the stored
         // amount is never under 200.
-        if (!string.IsNullOrEmpty(option))
-            double.TryParse(option, out customMoney);
+        if (!string.IsNullOrEmpty(text))
+            double.TryParse(text, out customMoney);
         else
             customMoney = 0;
 
         customMoney = Math.Max(customMoney, 200f);
 
-        Debug.Log("Money: " + option);
+        Debug.Log("Money: " + text);
     }
 
-    public void OnAdsChange(bool option)
+    public void OnAdsChange(bool isOn)
     {
-        noAds = option;
+        noAds = isOn;
     }
 
-    public void OnColorPickerChange(bool option)
+    public void OnColorPickerChange(bool isOn)
     {
-        changeBG = option;
+        changeBG = isOn;
 
-        if(option)
+        if(isOn)
             ColorPicker.gameObject.SetActive(true);
     }
 
