@@ -85,14 +85,13 @@ namespace GarnoNo
             return modifiedVal + boosterBonusSeconds;
         }
         
-        public double CalculateBoosterBonusSeconds(double val, DateTime logOffTime)
+        public double CalculateBoosterBonusSeconds(double seconds, DateTime logOffTime)
         {
             double result = 0;
             bool isBonusActive = false;
             IdleBoosterDetails boosterDetails = MarketManager.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
             DateTime endTime = boosterDetails.EndTimestamp;
-            DateTime startTime = logOffTime;
-            TimeSpan timeSpendOfflineWithBonus = endTime.Subtract(startTime);
+            TimeSpan timeSpendOfflineWithBonus = endTime.Subtract(logOffTime);
             // The booster counts only if it ended after the player left.
             if (timeSpendOfflineWithBonus.TotalSeconds > 0)
             {
@@ -100,11 +99,11 @@ namespace GarnoNo
                 // otherwise only the seconds up to its end do, at most the counted seconds.
                 if (endTime.Subtract(OfflineTimer.Timestamp).TotalSeconds > 0)
                 {
-                    result = val;
+                    result = seconds;
                 }
                 else
                 {
-                    result = Math.Min(timeSpendOfflineWithBonus.TotalSeconds, val);
+                    result = Math.Min(timeSpendOfflineWithBonus.TotalSeconds, seconds);
                 }
                 result = CalculateBoosterBonusSecondsModify(result);
                 isBonusActive = true;
@@ -298,9 +297,7 @@ namespace GarnoNo
         {
             seconds = CalculationModify(seconds);
 
-            var rubyPerSecond = RubiesPerSecond();
-            double final = rubyPerSecond * seconds;
-            return final;
+            return RubiesPerSecond() * seconds;
         }
         
         public void OnPopupClose(PopupBase sender)
