@@ -89,7 +89,7 @@ namespace GarnoNo
         /// </summary>
         public static void AddExplosionForce(this Rigidbody2D body, float force, Vector3 position, float radius)
         {
-            Vector2 away = (Vector2)(body.transform.position - position);
+            Vector2 away = body.transform.position - position;
             float distance = away.magnitude;
             if (distance >= radius)
             {
