@@ -33,25 +33,25 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 	{
 		if (pause)
 		{
-			double num = 0;
-			IdleBoosterDetails boosterWithType = GarnoNo.MonoSingleton<MarketManager>.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
+			double boosterSeconds = 0;
+			IdleBoosterDetails boosterDetails = GarnoNo.MonoSingleton<MarketManager>.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
 			// The booster counts only if it is still running now.
-			if (boosterWithType.EndTimestamp.Subtract(DateTime.UtcNow).TotalSeconds > 0)
+			if (boosterDetails.EndTimestamp.Subtract(DateTime.UtcNow).TotalSeconds > 0)
 			{
-				num += boosterWithType.Setup.TimeAdd;
+				boosterSeconds += boosterDetails.Setup.TimeAdd;
 			}
 			this.offlineEarnings.SetTimestamp();
 			for (int i = 0; i < 3; i++)
 			{
-				NotificationContext random = GarnoNo.RubyExtensionMethods.GetRandom<NotificationContext>(GarnoNo.MonoSingleton<GameManager>.Instance.NotificationSettings.Contexts);
+				NotificationContext context = GarnoNo.RubyExtensionMethods.GetRandom<NotificationContext>(GarnoNo.MonoSingleton<GameManager>.Instance.NotificationSettings.Contexts);
 				// Projected seconds are the maximum offline window scaled by both multipliers,
 				// plus the booster bonus scaled by the same two multipliers again.
-				double valueInSeconds = this.CalculateBoosterBonusSecondsModify(num) + GarnoNo.MonoSingleton<ABManager>.Instance.OfflineEarningsMaxSeconds * GarnoNo.MonoSingleton<GameManager>.Instance.Settings.OfflineEarningsFinalMultiplier * GarnoNo.MonoSingleton<ABManager>.Instance.OfflineEarningsMultiplier;
-				double num2 = valueInSeconds * this.CalculateRubiesPerSecond();
-				string content = string.Format("{0} {1} {2}. {3}", random.FirstPart, random.SecondPart, GarnoNo.RubyExtensionMethods.AbbrivateNum(num2), random.ThirdPart);
+				double valueInSeconds = this.CalculateBoosterBonusSecondsModify(boosterSeconds) + GarnoNo.MonoSingleton<ABManager>.Instance.OfflineEarningsMaxSeconds * GarnoNo.MonoSingleton<GameManager>.Instance.Settings.OfflineEarningsFinalMultiplier * GarnoNo.MonoSingleton<ABManager>.Instance.OfflineEarningsMultiplier;
+				double rubies = valueInSeconds * this.CalculateRubiesPerSecond();
+				string content = string.Format("{0} {1} {2}. {3}", context.FirstPart, context.SecondPart, GarnoNo.RubyExtensionMethods.AbbrivateNum(rubies), context.ThirdPart);
 				// Reminders fire 1, 3 and 5 days after pausing (86400 * (2i + 1) seconds for i =
 				// 0, 1, 2), each with a freshly picked random context.
-				GarnoNo.NotificationManager.ScheduleNotification(content, DateTime.UtcNow.AddSeconds((double)(86400 * (2 * i + 1))));
+				GarnoNo.NotificationManager.ScheduleNotification(content, DateTime.UtcNow.AddSeconds(86400 * (2 * i + 1)));
 			}
 		}
 		else
@@ -101,19 +101,19 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 		// The earlier timestamp is captured first because SetTimestamp replaces it, and
 		// CalculateBoosterBonusSeconds needs the log-off time.
 		this.offlineEarnings.SetTimestamp();
-		double num = this.CalculateBoosterBonusSeconds(value, timestamp);
+		double boosterBonusSeconds = this.CalculateBoosterBonusSeconds(value, timestamp);
 		// Example: 600 s offline with both multipliers at 1 and a booster active the whole time
 		// gives 600 + 600 = 1200 seconds.
-		double result = value * GarnoNo.MonoSingleton<GameManager>.Instance.Settings.OfflineEarningsFinalMultiplier * GarnoNo.MonoSingleton<ABManager>.Instance.OfflineEarningsMultiplier + num;
+		double result = value * GarnoNo.MonoSingleton<GameManager>.Instance.Settings.OfflineEarningsFinalMultiplier * GarnoNo.MonoSingleton<ABManager>.Instance.OfflineEarningsMultiplier + boosterBonusSeconds;
 		return result;
 	}
 
-	public double CalculateBoosterBonusSeconds(double val, DateTime logOffTime)
+	public double CalculateBoosterBonusSeconds(double seconds, DateTime logOffTime)
 	{
-		double num = 0;
+		double bonusSeconds = 0;
 		bool isBonusActive = false;
-		IdleBoosterDetails boosterWithType = GarnoNo.MonoSingleton<MarketManager>.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
-		DateTime endTimestamp = boosterWithType.EndTimestamp;
+		IdleBoosterDetails boosterDetails = GarnoNo.MonoSingleton<MarketManager>.Instance.GetBoosterWithType(BoosterType.OfflineBoost);
+		DateTime endTimestamp = boosterDetails.EndTimestamp;
 		TimeSpan timeSpan = endTimestamp.Subtract(logOffTime);
 		if (timeSpan.TotalSeconds > 0)
 		{
@@ -122,17 +122,17 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 			// not, only the seconds until it expired do, at most the offline seconds.
 			if (endTimestamp.Subtract(this.offlineEarnings.Timestamp).TotalSeconds > 0)
 			{
-				num = val;
+				bonusSeconds = seconds;
 			}
 			else
 			{
-				num = Math.Min(timeSpan.TotalSeconds, val);
+				bonusSeconds = Math.Min(timeSpan.TotalSeconds, seconds);
 			}
-			num = this.CalculateBoosterBonusSecondsModify(num);
+			bonusSeconds = this.CalculateBoosterBonusSecondsModify(bonusSeconds);
 			isBonusActive = true;
 		}
-		this.CalculateOfflineBonusEarnings(num, isBonusActive);
-		return num;
+		this.CalculateOfflineBonusEarnings(bonusSeconds, isBonusActive);
+		return bonusSeconds;
 	}
 
 	private double CalculateBoosterBonusSecondsModify(double value)
@@ -143,9 +143,9 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 	private void CalculateOfflineBonusEarnings(double value, bool isBonusActive)
 	{
 		// Minus one tells listeners that no booster applied, as distinct from a bonus worth zero.
-		double obj = (!isBonusActive) ? (-1.0) : (value * this.CalculateRubiesPerSecond());
+		double bonusRubyEarning = (!isBonusActive) ? (-1.0) : (value * this.CalculateRubiesPerSecond());
 		if(OnOfflineBoosterCalculation != null){
-			OnOfflineBoosterCalculation(obj);
+			OnOfflineBoosterCalculation(bonusRubyEarning);
 		}
 	}
 
@@ -181,66 +181,64 @@ public class OfflineEarningsCalculations: GarnoNo.RGMonoBehaviour
 
 	private double CalculateRubiesPerSecond()
 	{
-		double num = 0;
-		IdleMachineDetails machineUpgradeWithType = null;
-		IdleMachineDetails machineUpgradeWithType2 = null;
-		IdleMachineDetails machineUpgradeWithType3 = null;
-		IdleMachineDetails machineUpgradeWithType4 = null;
+		double rubiesPerSecond = 0;
+		IdleMachineDetails machineSize = null;
+		IdleMachineDetails machineSpeed = null;
+		IdleMachineDetails lineSpeed = null;
+		IdleMachineDetails productionLevel = null;
 		// A nonzero CustomFactoryNumber selects one 1-based floor for upgrades. Products are still
 		// averaged from floor 0.
 		if (GarnoNo.MonoSingleton<ABManager>.Instance.CustomFactoryNumber != 0)
 		{
 			int floor = GarnoNo.MonoSingleton<ABManager>.Instance.CustomFactoryNumber - 1;
-			double num2 = 0.0;
-			int num3 = 0;
+			double averagePower = 0.0;
+			int productCount = 0;
 			foreach (IdleProductDetails item in GarnoNo.MonoSingleton<MarketManager>.Instance.GetActiveProductsForFloor(0))
 			{
-				ProductSetup setup = item.Setup;
-				num2 += (double)item.GetCurrentPower();
-				num3++;
+				averagePower += item.GetCurrentPower();
+				productCount++;
 			}
 			// With no active products the average stays 0, which avoids dividing by zero.
-			if (num3 > 0)
+			if (productCount > 0)
 			{
-				num2 /= (double)num3;
+				averagePower /= productCount;
 			}
-			machineUpgradeWithType = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSize, floor);
-			machineUpgradeWithType2 = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, floor);
-			machineUpgradeWithType3 = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, floor);
-			machineUpgradeWithType4 = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.Production, floor);
+			machineSize = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSize, floor);
+			machineSpeed = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, floor);
+			lineSpeed = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, floor);
+			productionLevel = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.Production, floor);
 			// Size adds 10% per level. The speed factor adds 23% per level of the lowest of the
 			// three upgrades. Example: size 5 with speed levels 3, 4 and 2 gives 1.5 * 1.46 =
 			// 2.19.
-			float num4 = 1.0f + (float)machineUpgradeWithType.CurrentLevel * 0.1f;
-			float num5 = 1.0f + (float)Mathf.Min(machineUpgradeWithType2.CurrentLevel, machineUpgradeWithType3.CurrentLevel, machineUpgradeWithType4.CurrentLevel) * 0.23f;
-			num += num2 * num4 * num5;
+			float machineSizeMultiplier = 1.0f + machineSize.CurrentLevel * 0.1f;
+			float machineSpeedMultiplier = 1.0f + Mathf.Min(machineSpeed.CurrentLevel, lineSpeed.CurrentLevel, productionLevel.CurrentLevel) * 0.23f;
+			rubiesPerSecond += averagePower * machineSizeMultiplier * machineSpeedMultiplier;
 		}
 		else
 		{
 			// Every floor adds its average product power times its own upgrade factors.
 			for (int i = 0; i < GarnoNo.MonoSingleton<FactoryManager>.Instance.NumberOfFloors; i++)
 			{
-				double num6 = 0.0;
-				int num7 = 0;
-				foreach (IdleProductDetails item2 in GarnoNo.MonoSingleton<MarketManager>.Instance.GetActiveProductsForFloor(i))
+				double averagePower = 0.0;
+				int productCount = 0;
+				foreach (IdleProductDetails item in GarnoNo.MonoSingleton<MarketManager>.Instance.GetActiveProductsForFloor(i))
 				{
-					ProductSetup setup2 = item2.Setup;
-					num6 += (double)item2.GetCurrentPower();
-					num7++;
+					averagePower += item.GetCurrentPower();
+					productCount++;
 				}
-				if (num7 > 0)
+				if (productCount > 0)
 				{
-					num6 /= (double)num7;
+					averagePower /= productCount;
 				}
-				machineUpgradeWithType = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSize, i);
-				machineUpgradeWithType2 = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, i);
-				machineUpgradeWithType3 = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, i);
-				machineUpgradeWithType4 = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.Production, i);
-				float num8 = 1.0f + (float)machineUpgradeWithType.CurrentLevel * 0.1f;
-				float num9 = 1.0f + (float)Mathf.Min(machineUpgradeWithType2.CurrentLevel, machineUpgradeWithType3.CurrentLevel, machineUpgradeWithType4.CurrentLevel) * 0.23f;
-				num += num6 * num8 * num9;
+				machineSize = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSize, i);
+				machineSpeed = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, i);
+				lineSpeed = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, i);
+				productionLevel = GarnoNo.MonoSingleton<MarketManager>.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.Production, i);
+				float machineSizeMultiplier = 1.0f + machineSize.CurrentLevel * 0.1f;
+				float machineSpeedMultiplier = 1.0f + Mathf.Min(machineSpeed.CurrentLevel, lineSpeed.CurrentLevel, productionLevel.CurrentLevel) * 0.23f;
+				rubiesPerSecond += averagePower * machineSizeMultiplier * machineSpeedMultiplier;
 			}
 		}
-		return num;
+		return rubiesPerSecond;
 	}
 }
