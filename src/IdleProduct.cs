@@ -17,7 +17,7 @@ public class IdleProduct : PoolableObject
     public UnityAction<IdleProduct> OnStucked;
 
     IdleProductDetails idleProductDetails;
-    GameObject otherObject;
+    GameObject crushingArea;
     float destY;
     ProductShadow shadow;
     SpriteDetail selectedSprite;
@@ -115,14 +115,14 @@ public class IdleProduct : PoolableObject
         }
         else
         {
-            float moveY = 1;
+            float scaleX = 1;
             float extendAmount = 1;
 
             if(ProductDetail.CrushType == ProductCrushType.LineCollision)
             {
                 // Height follows the gap between the press and the line, capped at 1. For example,
                 // a press 0.6 above LinePos gives a y scale of 0.6.
-                extendAmount = Mathf.Min (1, otherObject.transform.position.y - LinePos);
+                extendAmount = Mathf.Min (1, crushingArea.transform.position.y - LinePos);
 
                 // If the press has dropped below the current height, the crush finishes at once
                 // instead of growing the item back.
@@ -134,12 +134,12 @@ public class IdleProduct : PoolableObject
 
                 // Width grows as height shrinks: at height 0.5 with a multiplier of 0.4, the x
                 // scale is Lerp(1, 1.4, 0.5) = 1.2.
-                float alpha2 = Mathf.InverseLerp(1, 0, extendAmount);
+                float squashProgress = Mathf.InverseLerp(1, 0, extendAmount);
                 float maxExtend = 1 + ProductDetail.HorizontalExtendMultiplier;
 
-                moveY = Mathf.Lerp (1, maxExtend, alpha2);
+                scaleX = Mathf.Lerp (1, maxExtend, squashProgress);
 
-                transform.localScale = new Vector3(moveY, extendAmount, 1);
+                transform.localScale = new Vector3(scaleX, extendAmount, 1);
                 // Keeps the bottom edge pinned at destY while the sprite shrinks.
                 transform.SetY(destY + spriteRenderer.bounds.size.y * 0.5f);
 
@@ -168,26 +168,24 @@ public class IdleProduct : PoolableObject
 
         if (CanMove && collision.CompareTag("CrushingArea"))
         {
-            MachineMoving mm = collision.GetComponent<CollisionTracker>().MachineMoving;
+            MachineMoving machine = collision.GetComponent<CollisionTracker>().MachineMoving;
 
-            if(mm.IsGoingDown)
+            if(machine.IsGoingDown)
             {
                 CanMove = false;
-                otherObject = collision.gameObject;
-                lastPressedMachine = mm;
+                crushingArea = collision.gameObject;
+                lastPressedMachine = machine;
                 // Each stuck product adds its MinusFactor to the machine. OnCollision removes it
                 // again, so the two must stay paired.
                 lastPressedMachine.MinusFactor += ProductDetail.MinusFactor;
                 if (OnStucked != null)
                 {
                     OnStucked(this);
-                    // Despite the name, canPlay is true when the same sound played too recently,
-                    // so it blocks playback.
-                    bool canPlay = ProductDetail.StuckSound == lastPlayedSound && Time.time - lastSoundPlayedAt < dontPlayCoolDown;
+                    bool playedTooRecently = ProductDetail.StuckSound == lastPlayedSound && Time.time - lastSoundPlayedAt < dontPlayCoolDown;
                     // Because && binds tighter than ||, special products always play. Others need
                     // to be active on this floor, the camera must not be zoomed out, and the
                     // cooldown must not block.
-                    if(ProductDetail.IsSpecialProduct || MarketManager.ItemActiveInCurrentFloor(this) && !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && !canPlay)
+                    if(ProductDetail.IsSpecialProduct || MarketManager.ItemActiveInCurrentFloor(this) && !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && !playedTooRecently)
                     {
                         productStuckSound = SoundManager.PlaySound(ProductDetail.StuckSound, UnityEngine.Random.Range(0.9f, 1.1f));
                         lastPlayedSound = ProductDetail.StuckSound;
@@ -221,8 +219,8 @@ public class IdleProduct : PoolableObject
             if(productStuckSound != null) productStuckSound.Stop();
             productStuckSound = null;
 
-            bool canPlay = ProductDetail.CrushSound == lastPlayedSound && Time.time - lastSoundPlayedAt < dontPlayCoolDown;
-            if(ProductDetail.IsSpecialProduct || MarketManager.ItemActiveInCurrentFloor(this) && !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && !canPlay)
+            bool playedTooRecently = ProductDetail.CrushSound == lastPlayedSound && Time.time - lastSoundPlayedAt < dontPlayCoolDown;
+            if(ProductDetail.IsSpecialProduct || MarketManager.ItemActiveInCurrentFloor(this) && !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && !playedTooRecently)
             {
                 SoundManager.PlaySound(ProductDetail.CrushSound, UnityEngine.Random.Range(0.9f, 1.1f));
                 lastPlayedSound = ProductDetail.CrushSound;
