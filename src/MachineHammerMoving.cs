@@ -73,22 +73,22 @@ public class MachineHammerMoving : MachineMoving
         {
             IsGoingDown = true;
             t = 1;
-            var _machineSpeedsLevel =
+            var _isMachineSpeedsUpgradeAvailable =
                 MonoSingleton<MarketManager>.Instance
                     .GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, factory.FloorNumber)
                     .CurrentLevel > 0;
             if (MonoSingleton<FactoryManager>.Instance.ActiveFactory == factory &&
-                !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && _machineSpeedsLevel)
+                !MonoSingleton<GameManager>.Instance.CameraZoomHandler.IsZoomedOut && _isMachineSpeedsUpgradeAvailable)
             {
                 SoundManager.PlaySound(AudioTypes.Machine2Start);
             }
         }
 
-        float _to = Ease.EaseOutCubic(0f, 1f, t);
+        float _easedT = Ease.EaseOutCubic(0f, 1f, t);
         // Tapped strikes use linear t; automatic ones use the eased curve.
-        float _fromAlt = pressTap ? t : _to;
-        float _toAlt = Mathf.Lerp(minimumRotation, maximumRotation, _fromAlt);
-        hammerRoot.rotation = Quaternion.Euler(0f, 0f, _toAlt);
+        float _progress = pressTap ? t : _easedT;
+        float _angle = Mathf.Lerp(minimumRotation, maximumRotation, _progress);
+        hammerRoot.rotation = Quaternion.Euler(0f, 0f, _angle);
     }
 
     public override void UpdateMachineSize()
