@@ -230,8 +230,7 @@ public class MarketManager : MonoSingleton<MarketManager>
 			return (float)GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, floorNumber).GetMaxPower() / 100;
 
 		}
-		float lineSpeed = (float)GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, floorNumber).GetCurrentPower() / 100;
-		return lineSpeed;
+		return (float)GetMachineUpgradeWithType(MachineUpgradeTypes.LineSpeed, floorNumber).GetCurrentPower() / 100;
 	}
 
 	/// <summary>
@@ -243,10 +242,10 @@ public class MarketManager : MonoSingleton<MarketManager>
 
 		if (IsBoosterActive(BoosterType.ManagerFrenzy))
 		{
-            return (int)System.Math.Floor(13000 / (double)GetMachineUpgradeWithType(MachineUpgradeTypes.Production, floorNumber).GetMaxPower());
+            return (int)System.Math.Floor(13000 / GetMachineUpgradeWithType(MachineUpgradeTypes.Production, floorNumber).GetMaxPower());
 
         }
-        return (int)System.Math.Floor(13000 / (double)GetMachineUpgradeWithType(MachineUpgradeTypes.Production, floorNumber).GetCurrentPower());
+        return (int)System.Math.Floor(13000 / GetMachineUpgradeWithType(MachineUpgradeTypes.Production, floorNumber).GetCurrentPower());
 	}
 
 	/// <summary>
