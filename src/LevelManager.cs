@@ -34,7 +34,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 
     #endregion
 
-    private float levelBonusMultipliter = 1.4f;
+    private float levelBonusMultiplier = 1.4f;
     private float levelBonusBase = 850;
     private int currentLevel;
     private double currExp;
@@ -124,13 +124,10 @@ public class LevelManager : MonoSingleton<LevelManager>
     /// </summary>
     public double GetRequiredLevelExp(int level)
     {
-        double _cost =
-            FormulaHelper.CalculateValue(
+        return FormulaHelper.CalculateValue(
                 MonoSingleton<LevelManager>.Instance.Settings.LevelBaseExp,
                 MonoSingleton<LevelManager>.Instance.Settings.LevelExpMultiplier,
                 level);
-
-        return _cost;
     }
 
     public bool GetLevelBarStatus()
@@ -141,7 +138,7 @@ public class LevelManager : MonoSingleton<LevelManager>
     public double GetLevelUpBonus()
     {
         // Grows by 1.4x per level: level 1 gives 850, level 3 gives 850 * 1.96 = 1666.
-        levelupMoney = levelBonusBase * Math.Pow(levelBonusMultipliter, CurrentLevel - 1);
+        levelupMoney = levelBonusBase * Math.Pow(levelBonusMultiplier, CurrentLevel - 1);
         return levelupMoney;
     }
 }
