@@ -68,23 +68,23 @@ public class MoneyManager : MonoSingleton<MoneyManager>
     private Vector3 GetRandomPositionForMoney()
     {
         var _chance = Random.Range(0, 100);
-        float _max;
-        float _min;
+        float _innerEdge;
+        float _outerEdge;
         // Spawn sides alternate per call, right between 1.6 and 2.0, left between -1.55 and -1.15;
         // each retry also flips the side.
         if (spawnOnRight)
         {
-            _max = 160;
-            _min = 200;
+            _innerEdge = 160;
+            _outerEdge = 200;
         }
         else
         {
-            _max = -115;
-            _min = -155;
+            _innerEdge = -115;
+            _outerEdge = -155;
         }
 
         spawnOnRight = !spawnOnRight;
-        var _randomX = Random.Range(_max, _min) / 100.0f;
+        var _randomX = Random.Range(_innerEdge, _outerEdge) / 100.0f;
         return new Vector2(_randomX, posY);
     }
 }
