@@ -15,7 +15,6 @@ public class MoneyGained : PoolableObject
     public void ShowAlt(double amount, Vector3 position)
     {
         moneyToAdd = amount;
-        var _targetPosition = position;
 
         UpdateColors(1);
         moneyAmountText.text = $"+{moneyToAdd.AbbrivateNum()}$";
@@ -31,8 +30,8 @@ public class MoneyGained : PoolableObject
         );
         var _moveHash = iTween.Hash(
             "name", "MoveUpMoneyGained",
-            "x", _targetPosition.x,
-            "y", _targetPosition.y + 1.5f,
+            "x", position.x,
+            "y", position.y + 1.5f,
             "islocal", true,
             "time", 0.7f,
             "delay", 0.05f,
