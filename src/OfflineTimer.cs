@@ -44,10 +44,9 @@ public static class OfflineTimer
             DateTime previous = OfflineTimer.Timestamp;
             DateTime now = DateTime.UtcNow;
             TimeSpan span = now.Subtract(previous);
-            double outputSeconds = span.TotalSeconds;
+            double seconds = span.TotalSeconds;
             // Negative spans, from a clock moved back, count as zero.
-            double secondsOutput = outputSeconds > 0 ? outputSeconds : 0;
-            return secondsOutput;
+            return seconds > 0 ? seconds : 0;
         }
     }
 
