@@ -59,10 +59,10 @@ public class OperatorIconHandler : RGMonoBehaviour
     /// </summary>
     void UpdateNotification(double curr = 0)
     {
-        var active = MarketManager.Instance.CanAffordMachineUpgrade(MachineUpgradeTypes.MachineSpeed, FactoryManager.Instance.TargetFloor);
+        var canAfford = MarketManager.Instance.CanAffordMachineUpgrade(MachineUpgradeTypes.MachineSpeed, FactoryManager.Instance.TargetFloor);
 
         // The badge shows only when the upgrade is affordable and the active factory is unlocked.
-        if (active && FactoryManager.Instance.ActiveFactory.IsFactoryUnlocked)
+        if (canAfford && FactoryManager.Instance.ActiveFactory.IsFactoryUnlocked)
             notification.Activate();
         else
             notification.Deactivate();
@@ -177,8 +177,8 @@ public class OperatorIconHandler : RGMonoBehaviour
 
     int GetCurrentLevel(int floor)
     {
-        var data = MarketManager.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, floor);
+        var speedUpgrade = MarketManager.Instance.GetMachineUpgradeWithType(MachineUpgradeTypes.MachineSpeed, floor);
         
-        return data.CurrentLevel;
+        return speedUpgrade.CurrentLevel;
     }
 }
