@@ -124,7 +124,7 @@ public class ParticleManager : MonoSingleton<ParticleManager>
         var pos = command.Pos;
 
         // A null tag means this type plays no crush effect.
-        var particleTag = (string)null;
+        string particleTag = null;
 
         switch (type)
         {

@@ -29,8 +29,8 @@ public class ParticleSystemHandler : PoolableObject
 
         if (extraEffects != null)
         {
-            foreach (var v in extraEffects)
-                v.Play();
+            foreach (var effect in extraEffects)
+                effect.Play();
         }
     }
 
