@@ -132,8 +132,8 @@ public class MachineUpgradeMarket : RGMonoBehaviour
 
 		if (!gameObject.activeInHierarchy)
 		{
-			MachineUpgradeItem controllers = machineUpgradeButtons.FirstOrDefault(o => o != null && o.DetermineState() == MachineUpgradeState.Available);
-			if (controllers == null)
+			MachineUpgradeItem availableButton = machineUpgradeButtons.FirstOrDefault(o => o != null && o.DetermineState() == MachineUpgradeState.Available);
+			if (availableButton == null)
 			{
 				notificationIcon.Deactivate();
 			}
