@@ -126,15 +126,14 @@ public class LevelBar : RGMonoBehaviour
             return;
         }
 
-        var _levelBarPercantage = 0f;
-        _levelBarPercantage =
+        var _fillAmount =
             Mathf.Lerp(0,
                 1,
                 (float) (CurrentPoint * 1d / currentDestinationPoint));
 
         if (!IsEmptyingBar)
         {
-            HandleLevelBarFill(levelBarFill.fillAmount, _levelBarPercantage);
+            HandleLevelBarFill(levelBarFill.fillAmount, _fillAmount);
         }
     }
     private void HandleLevelBarFill(float initialValue, float targetValue, float time = 0.2f)
