@@ -50,8 +50,8 @@ public class ProductionLineMoving : RGMonoBehaviour
         
         for (int i = SplashEffects.Count - 1; i >= 0; i--)
         {
-            var cp = SplashEffects.ElementAt(i);
-            cp.FixedStep(GetLineSpeed());
+            var splash = SplashEffects.ElementAt(i);
+            splash.FixedStep(GetLineSpeed());
         }
     }
 
@@ -70,7 +70,7 @@ public class ProductionLineMoving : RGMonoBehaviour
         return LineStuckCount > 0 ? 0 : MonoSingleton<MarketManager>.Instance.GetLineSpeed(factory.FloorNumber);
     }
 
-    public void LeaveSplashOnProductLine(SpriteDetail spriteDetail, Vector3 positon)
+    public void LeaveSplashOnProductLine(SpriteDetail spriteDetail, Vector3 position)
     {
         // Three drops are spread randomly within ±0.5 units in x.
         for (int i = 0; i < 3; i++)
@@ -80,7 +80,7 @@ public class ProductionLineMoving : RGMonoBehaviour
             var sp = MonoSingleton<ObjectPooler>.Instance.GetPooledObject<SplashEffect>(string.Empty);
 
             sp.transform.SetParent(transform.parent);
-            sp.transform.position = positon + new Vector3(randomXOffset, 0, 0);
+            sp.transform.position = position + new Vector3(randomXOffset, 0, 0);
             sp.SetUp(spriteDetail.GetRandomColor(), i);
             SplashEffects.Add(sp);
             // Deactivation removes the effect from the list and this subscription.
