@@ -148,11 +148,11 @@ public class ProductFactory : RGMonoBehaviour
 
         }
 
-        float CalculateRandomPosOnProductLineInterval(ProductLineIntervalBoundaries some)
+        float CalculateRandomPosOnProductLineInterval(ProductLineIntervalBoundaries interval)
         {
             // Scaling by 100 and back keeps the result within [min, max].
-            float min = some.min * 100;
-            float max = some.max * 100;
+            float min = interval.min * 100;
+            float max = interval.max * 100;
             return UnityEngine.Random.Range(min, max) / 100;
         }
     }
