@@ -279,17 +279,17 @@ public class ProductItem : MarketItem
 
         // For single-sprite products the index stays at the value saved before the tap, so the
         // evolution check below never sees a change.
-        int nexIndex = previousMultiplierIndex;
+        int nextIndex = previousMultiplierIndex;
 
         if (Details.Setup.ObjectDetail.SpriteDetails.Count > 1)
         {
-            nexIndex = Details.GetTargetPowerMultiplierIndex();
+            nextIndex = Details.GetTargetPowerMultiplierIndex();
         }
 
         ProductDetail productDetail = null;
         if (Details.Setup.ObjectDetail.SpriteDetails.Count > 1)
         {
-            productDetail = Details.Setup.ObjectDetail.SpriteDetails.ElementAt(nexIndex);
+            productDetail = Details.Setup.ObjectDetail.SpriteDetails.ElementAt(nextIndex);
         }
         else
         {
@@ -299,14 +299,14 @@ public class ProductItem : MarketItem
         // The pop-up only shows during a tap (isUpgrading) and only when the stage index rose past
         // 0 within the multiplier count. isEvolving then blocks further upgrades until the pop-up
         // closes.
-        if (isUpgrading && previousMultiplierIndex != nexIndex && nexIndex > 0 && nexIndex <= Details.Setup.PowerMultiplierLevels.Count)
+        if (isUpgrading && previousMultiplierIndex != nextIndex && nextIndex > 0 && nextIndex <= Details.Setup.PowerMultiplierLevels.Count)
         {
             isEvolving = true;
             var evolvePopupInstance = Instantiate(evolvePopup);
             MonoSingleton<PopupManager>.Instance.Show(evolvePopupInstance, 0f, false);
             evolvePopupInstance.from = previousMarketSprite;
             evolvePopupInstance.to = productDetail.SpriteDetails[0].Image;
-            evolvePopupInstance.Init(nexIndex, Details.Setup.PowerMultiplierLevels.Count);
+            evolvePopupInstance.Init(nextIndex, Details.Setup.PowerMultiplierLevels.Count);
             evolvePopupInstance.OnClose += (p) => isEvolving = false;
         }
 
