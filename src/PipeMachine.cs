@@ -64,10 +64,10 @@ public class PipeMachine : MachineMoving
                 SoundManager.PlaySound(AudioTypes.Machine3Start, 1f);
         }
 
-        float t2 = Ease.EaseOutCirc(0f, 1f, t);
+        float easeT = Ease.EaseOutCirc(0f, 1f, t);
         // Tapped presses move linearly; the automatic stroke uses ease-out so it slows near the
         // top.
-        float finalT = pressTap == false ? t2 : t;
+        float finalT = pressTap == false ? easeT : t;
         float yPos = Mathf.Lerp(minPositionBody, maxPositionBody, finalT);
         bodyPart.transform.localPosition = new Vector3(0f, yPos, 0f);
     }
