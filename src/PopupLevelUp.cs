@@ -146,8 +146,8 @@ public class PopupLevelUp : PopupBase
         rubyFlow.SpawnRubyFlowDistorted(amount, 100, 30, rubyPosition.transform, currencyBoxBuckPos);
         if (isDoubleCollect)
         {
-            int num = Random.Range(0, 100);
-            if (num < 50)
+            int rnd = Random.Range(0, 100);
+            if (rnd < 50)
             {
                 ShowAdditionalPopup(levelBonusAmount);
             }
