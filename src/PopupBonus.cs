@@ -53,9 +53,9 @@ public class PopupBonus : PopupBase
         collectDoubleButton.gameObject.SetActive(false);
         tripleCollectButton.gameObject.SetActive(false);
         quadrupleCollectButton.gameObject.SetActive(false);
-        PopupContexts pc = popupContexts.GetRandom();
-        topText.text = pc.topText;
-        bottomText.text = pc.bottomText;
+        PopupContexts context = popupContexts.GetRandom();
+        topText.text = context.topText;
+        bottomText.text = context.bottomText;
 
         // Odds: 10% quadruple, 30% triple, 60% double.
         float randomValue = Random.value;
