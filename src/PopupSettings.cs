@@ -27,8 +27,8 @@ public class PopupSettings : PopupBase
     [SerializeField] private GameObject hapticButton = default;
     [SerializeField] private GameObject RubyInstagram = default;
     [SerializeField] private GameObject ZENTETRAInstagram = default;
-    private Animator rubyInstagram;
-    private Animator zentetraInstagram;
+    private Animator rubyInstagramAnimator;
+    private Animator zentetraInstagramAnimator;
 
     public void Init(bool isSoundOn)
     {
@@ -42,12 +42,12 @@ public class PopupSettings : PopupBase
         MonoSingleton<PurchaseManager>.Instance.OnPurchaseCompleted += OnPurchase;
         
         
-        rubyInstagram = RubyInstagram.GetComponent<Animator>();
-        zentetraInstagram = ZENTETRAInstagram.GetComponent<Animator>();
+        rubyInstagramAnimator = RubyInstagram.GetComponent<Animator>();
+        zentetraInstagramAnimator = ZENTETRAInstagram.GetComponent<Animator>();
         
         // IsActive marks a link that has not been tapped yet.
-        rubyInstagram.SetBool("IsActive", !IDUserDataManager.Instance.IsRubyInstagramTapped);
-        zentetraInstagram.SetBool("IsActive", !IDUserDataManager.Instance.IsZENTETRAInstagramTapped);
+        rubyInstagramAnimator.SetBool("IsActive", !IDUserDataManager.Instance.IsRubyInstagramTapped);
+        zentetraInstagramAnimator.SetBool("IsActive", !IDUserDataManager.Instance.IsZENTETRAInstagramTapped);
         
         SoundManager.PlaySound(AudioTypes.Popup, 2);
     }
@@ -143,10 +143,10 @@ public class PopupSettings : PopupBase
         switch (type)
         {
             case 1:
-                rubyInstagram.SetBool("IsActive", false);
+                rubyInstagramAnimator.SetBool("IsActive", false);
                 break;
             case 2:
-                zentetraInstagram.SetBool("IsActive", false);
+                zentetraInstagramAnimator.SetBool("IsActive", false);
                 break;
         }
         
