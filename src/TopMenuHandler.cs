@@ -129,7 +129,7 @@ public class TopMenuHandler : MonoBehaviour
     public void OnLevelUpButtonTap()
     {
         RubyHapticManager.Haptic(HapticTypes.LightImpact, false);
-        PopupLevelUp popup = Instantiate(levelUpPopupTemplate) as PopupLevelUp;
+        PopupLevelUp popup = Instantiate(levelUpPopupTemplate);
         // Handlers are attached before Show and Init so the popup can raise level up right away.
         popup.OnLevelUp += delegate (PopupBase sender, bool canRequestReviewNag)
         {
@@ -149,7 +149,7 @@ public class TopMenuHandler : MonoBehaviour
         if(TutorialManager.TutorialOnProgress) { TutorialManager.OnFirstCollectButtonPressed(); }
         if(IDUserDataManager.Instance.CollectCurrency <= 0) { return; }
         RubyHapticManager.Haptic(HapticTypes.LightImpact, false);
-        PopupCollect popup = Instantiate(collectPopupTemplate) as PopupCollect;
+        PopupCollect popup = Instantiate(collectPopupTemplate);
         MonoSingleton<PopupManager>.Instance.Show(popup, 0f, false);
         popup.Init();
     }
