@@ -16,9 +16,9 @@ public class IPhoneXUIHandler : GarnoNo.RGMonoBehaviour
         {
             if (offsetOnly)
             {
-                Vector2 _posiiton = rectTransform.anchoredPosition;
-                _posiiton.y += offset;
-                rectTransform.anchoredPosition = _posiiton;
+                Vector2 position = rectTransform.anchoredPosition;
+                position.y += offset;
+                rectTransform.anchoredPosition = position;
             }
             else
             {
