@@ -151,9 +151,9 @@ public class ShutterUnlockAnimation : RGMonoBehaviour
     private void HandleCanvasAnim()
     {
         canvas.alpha = Mathf.Lerp(1, 0, CanvasAnimT);
-        var tmp = Ease.EaseInBack(0, 1f, CanvasAnimT);
+        var easedT = Ease.EaseInBack(0, 1f, CanvasAnimT);
         // Unclamped, so an eased value outside 0–1 carries the scale outside 1–1.5.
-        var p = Mathf.LerpUnclamped(1, 1.5f, tmp);
-        unlockButton.localScale = Vector3.one * p;
+        var scale = Mathf.LerpUnclamped(1, 1.5f, easedT);
+        unlockButton.localScale = Vector3.one * scale;
     }
 }
