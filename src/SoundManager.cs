@@ -44,15 +44,15 @@ public class SoundManager : MonoSingleton<SoundManager>
     {
         // The enum value indexes both lists. clips and groups must follow AudioTypes order, with
         // an entry for every value.
-        var ind = (int)sound;
+        var index = (int)sound;
         // Each call takes its own pooled object. A non-looping sound returns itself to the pool
         // when it ends.
-        var so = ObjectPooler.Instance.GetPooledObject<SoundObject>(String.Empty);
-        so.AudioType = sound;
-        so.transform.position = SoundManager.Instance.transform.position;
-        so.volume = 1f;
-        so.pitch = pitch;
-        so.Play(SoundManager.Instance.clips[ind], SoundManager.Instance.groups[ind]);
-        return so;
+        var soundObject = ObjectPooler.Instance.GetPooledObject<SoundObject>(String.Empty);
+        soundObject.AudioType = sound;
+        soundObject.transform.position = SoundManager.Instance.transform.position;
+        soundObject.volume = 1f;
+        soundObject.pitch = pitch;
+        soundObject.Play(SoundManager.Instance.clips[index], SoundManager.Instance.groups[index]);
+        return soundObject;
     }
 }
