@@ -81,18 +81,18 @@ public class SoundObject : PoolableObject
     {
     }
 
-    public void VolumeControl(float val)
+    public void VolumeControl(float newVolume)
     {
-        volume = val;
+        volume = newVolume;
     }
 
     /// <summary>
     /// Returns this for chaining. Play reads loop when it runs, so setting loop afterwards leaves
     /// the cleanup routine polling until the source stops.
     /// </summary>
-    public SoundObject Loop(bool val)
+    public SoundObject Loop(bool loop)
     {
-        source.loop = val;
+        source.loop = loop;
 
         return this;
     }

@@ -230,9 +230,9 @@ public class TopMenuHandler : MonoBehaviour
     }
 
 
-    public void LockCollectButton(bool val)
+    public void LockCollectButton(bool locked)
     {
-        lockedBecauseOfTutorial = val;
+        lockedBecauseOfTutorial = locked;
     }
     public bool GetLevelBarStatus()
     {

@@ -125,10 +125,10 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
         GarnoNo.iTween.ValueTo(bgWithAlpha.gameObject, GarnoNo.iTween.Hash("name", "HideBg", "from", withBackground ? 0.5f : 0f, "to", 0f, "time", bgAppearTime, "delay", popupOnly ? 0f : girlAppearTime + bubbleAppearTime, "onupdatetarget", gameObject, "onupdate", "OnTweenUpdate", "oncompletetarget", gameObject, "oncomplete", "OnHideComplete", "ignoretimescale", true));
     }
 
-    private void OnTweenUpdate(float val)
+    private void OnTweenUpdate(float alpha)
     {
         Color c = bgWithAlpha.color;
-        c.a = val;
+        c.a = alpha;
         bgWithAlpha.color = c;
     }
 
@@ -138,11 +138,11 @@ public class TutorialScreen : GarnoNo.RGMonoBehaviour
         bgWithAlpha.gameObject.SetActive(false);
     }
 
-    private void ShowExtras(bool val)
+    private void ShowExtras(bool show)
     {
         foreach(GameObject extraObject in extraObjects)
         {
-            extraObject.SetActive(val);
+            extraObject.SetActive(show);
         }
     }
 
