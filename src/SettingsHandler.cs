@@ -31,8 +31,7 @@ public class SettingsHandler : RGMonoBehaviour
         {
             if (!isInitialLoadDoneSound)
             {
-                var value = PlayerPrefs.GetInt(SoundSettingsKey, 0);
-                isSoundOn = value == 1;
+                isSoundOn = PlayerPrefs.GetInt(SoundSettingsKey, 0) == 1;
                 isInitialLoadDoneSound = true;
             }
             return isSoundOn;
@@ -52,8 +51,7 @@ public class SettingsHandler : RGMonoBehaviour
         {
             if (!isInitialLoadDoneNoAds)
             {
-                var value = PlayerPrefs.GetInt(NoAdsSettingsKey, 0);
-                isNoAdsOn = value == 1;
+                isNoAdsOn = PlayerPrefs.GetInt(NoAdsSettingsKey, 0) == 1;
                 isInitialLoadDoneNoAds = true;
             }
             return isNoAdsOn;
