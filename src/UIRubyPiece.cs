@@ -40,10 +40,10 @@ public class UIRubyPiece : PoolableObject
         this.transform.rotation = Quaternion.Euler(0,0,Random.Range(-45f,45f));
 
         // Sideways push of 0 to 199 with a random sign, so pieces spread both ways.
-        int left = Random.Range(0, 200) * (Random.Range(0, 2) == 1 ? 1 : -1);
+        int sideways = Random.Range(0, 200) * (Random.Range(0, 2) == 1 ? 1 : -1);
         int up = Random.Range(50, 600);
 
-        rigidbody2d.AddForce(new Vector2(left, up));
+        rigidbody2d.AddForce(new Vector2(sideways, up));
         rigidbody2d.angularVelocity = Random.Range(-100, 100);
     }
 }
