@@ -9,9 +9,9 @@ namespace UnityEngine
     {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
-        internal Vector3 lp;
-        internal Quaternion lr = Quaternion.identity;
-        internal Vector3 ls = Vector3.one;
+        internal Vector3 m_LocalPosition;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Vector3 m_LocalScale = Vector3.one;
 
         protected internal Transform()
         {
@@ -19,32 +19,32 @@ namespace UnityEngine
 
         public Vector3 localPosition
         {
-            get => lp;
-            set => lp = value;
+            get => m_LocalPosition;
+            set => m_LocalPosition = value;
         }
 
         public Quaternion localRotation
         {
-            get => lr;
-            set => lr = value;
+            get => m_LocalRotation;
+            set => m_LocalRotation = value;
         }
 
         public Vector3 localScale
         {
-            get => ls;
-            set => ls = value;
+            get => m_LocalScale;
+            set => m_LocalScale = value;
         }
 
         public Vector3 position
         {
-            get => parentT == null ? lp : parentT.TransformPoint(lp);
-            set => lp = parentT == null ? value : parentT.InverseTransformPoint(value);
+            get => parentT == null ? m_LocalPosition : parentT.TransformPoint(m_LocalPosition);
+            set => m_LocalPosition = parentT == null ? value : parentT.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
-            get => parentT == null ? lr : Rot.Mul(parentT.rotation, lr);
-            set => lr = parentT == null ? value : Rot.Mul(Rot.Inverse(parentT.rotation), value);
+            get => parentT == null ? m_LocalRotation : Rot.Mul(parentT.rotation, m_LocalRotation);
+            set => m_LocalRotation = parentT == null ? value : Rot.Mul(Rot.Inverse(parentT.rotation), value);
         }
 
         public Vector3 eulerAngles
@@ -55,8 +55,8 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles
         {
-            get => Rot.ToEuler(lr);
-            set => lr = Rot.Euler(value);
+            get => Rot.ToEuler(m_LocalRotation);
+            set => m_LocalRotation = Rot.Euler(value);
         }
 
         public Transform parent
@@ -65,12 +65,12 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Vector3 lossyScale => parentT == null ? ls : Rot.Scale(parentT.lossyScale, ls);
+        public Vector3 lossyScale => parentT == null ? m_LocalScale : Rot.Scale(parentT.lossyScale, m_LocalScale);
         public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
         private List<Transform> Siblings => parentT != null ? parentT.children : World.roots;
-        public Vector3 TransformPoint(Vector3 point) => Up(Rot.Apply(lr, Rot.Scale(ls, point)) + lp);
-        public Vector3 InverseTransformPoint(Vector3 point) => Rot.Unscale(Rot.Apply(Rot.Inverse(lr), Down(point) - lp), ls);
+        public Vector3 TransformPoint(Vector3 point) => Up(Rot.Apply(m_LocalRotation, Rot.Scale(m_LocalScale, point)) + m_LocalPosition);
+        public Vector3 InverseTransformPoint(Vector3 point) => Rot.Unscale(Rot.Apply(Rot.Inverse(m_LocalRotation), Down(point) - m_LocalPosition), m_LocalScale);
         private Vector3 Up(Vector3 v) => parentT == null ? v : parentT.TransformPoint(v);
         private Vector3 Down(Vector3 v) => parentT == null ? v : parentT.InverseTransformPoint(v);
         public void SetParent(Transform parent) => SetParent(parent, true);
@@ -79,7 +79,7 @@ namespace UnityEngine
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-        public void Rotate(Vector3 eulers) => lr = Rot.Mul(lr, Rot.Euler(eulers));
+        public void Rotate(Vector3 eulers) => m_LocalRotation = Rot.Mul(m_LocalRotation, Rot.Euler(eulers));
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         /// <summary>worldPositionStays keeps the world position, rotation and scale; false keeps the local values.</summary>
@@ -143,9 +143,9 @@ namespace UnityEngine
 
         internal virtual void CopyFrom(Transform source)
         {
-            lp = source.lp;
-            lr = source.lr;
-            ls = source.ls;
+            m_LocalPosition = source.m_LocalPosition;
+            m_LocalRotation = source.m_LocalRotation;
+            m_LocalScale = source.m_LocalScale;
         }
     }
 
@@ -156,8 +156,8 @@ namespace UnityEngine
 
         public Vector2 anchoredPosition
         {
-            get => new Vector2(lp.x, lp.y);
-            set => lp = new Vector3(value.x, value.y, lp.z);
+            get => new Vector2(m_LocalPosition.x, m_LocalPosition.y);
+            set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
 
         internal override void CopyFrom(Transform source)
