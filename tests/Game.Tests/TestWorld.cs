@@ -42,7 +42,7 @@ internal static class TestWorld
     public static void Returning(params (string Key, object Value)[] prefs)
     {
         Fresh();
-        PlayerPrefs.SetInt(TutorialKey("tutorialStepKey"), 8);
+        PlayerPrefs.SetInt(TutorialKey("tutorialStepKey"), (int)TutorialStep.Finished);
         PlayerPrefs.SetInt("EggProduct", 0);
         PlayerPrefs.SetString("Currency", "1000");
         foreach ((string key, object value) in prefs)
