@@ -42,7 +42,7 @@ public class SplashEffect : PoolableObject
         iTween.Stop(gameObject);
 
         // Waits 1.5 seconds, fades to zero over 1.5 seconds, then returns to the pool.
-        iTween.ValueTo(gameObject, iTween.Hash("from", spriteRenderer.color.a, "to", 00f, "time", 1.5f, "delay", 1.5f, "onupdate", "OnAlphaUpdate", "onComplete", "Destroy"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", spriteRenderer.color.a, "to", 0f, "time", 1.5f, "delay", 1.5f, "onupdate", "OnAlphaUpdate", "onComplete", "Destroy"));
     }
 
     void OnAlphaUpdate(float newAlpha)
